@@ -1,0 +1,174 @@
+using DraneTor.EvoAlg;
+using DraneTor.EvoAlg.CoreAlg;
+using DraneTor.EvoAlg.Helper;
+using DraneTor.EvoAlg.MZOProg;
+using Microsoft.Win32;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using Excel = Microsoft.Office.Interop.Excel;
+
+namespace WarehouseRouting
+{
+    /// <summary>
+    /// MainWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        MBoolVectorSolutionFactory<WarehouseRoutingProblem, VecSolution<BoolVector, bool>> factory;
+        WarehouseRoutingProblem problem;
+        EAlg<WarehouseRoutingProblem, VecSolution<BoolVector, bool>, BoolVector, bool>[] algs;
+        EAlg<WarehouseRoutingProblem, VecSolution<BoolVector, bool>, BoolVector, bool>[] cAlgs;
+        Random rand;
+
+        public MainWindow()
+        {
+            InitializeComponent();
+
+            rbMaxIters.Checked += new RoutedEventHandler(rbMaxIters_Checked);
+            rbMaxIters.Unchecked += new RoutedEventHandler(rbMaxIters_Unchecked);
+            chkPorg.Checked += new RoutedEventHandler(chkPorg_Checked);
+            chkPorg.Unchecked += new RoutedEventHandler(chkPorg_Unchecked);
+            btnRun.Click += new RoutedEventHandler(btnRun_Click);
+            btnClear.Click += new RoutedEventHandler(btnClear_Click);
+
+            rand = new Random((int)DateTime.Now.Ticks);
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            foreach (var item in TestProblems.Problems)
+                cmbProblems.Items.Add(item);
+            cmbProblems.SelectionChanged += new SelectionChangedEventHandler(CmbProblems_SelectionChanged);
+            // Setting the index after subscribing makes the handler fire once and assign the first
+            // problem.
+            cmbProblems.SelectedIndex = 0;
+
+            #region init Algs
+            algs = new EAlg<WarehouseRoutingProblem, VecSolution<BoolVector, bool>, BoolVector, bool>[]{
+                new MZO_GA<WarehouseRoutingProblem,VecSolution<BoolVector,bool>>(),
+                new MZO_PSOAlg<WarehouseRoutingProblem,VecSolution<BoolVector,bool>>(),
+                new MZO_DEAlg<WarehouseRoutingProblem,VecSolution<BoolVector,bool>>(),
+                new MZO_BBOAlg<WarehouseRoutingProblem,VecSolution<BoolVector,bool>>(),
+                new MZO_EBOAlg<WarehouseRoutingProblem,VecSolution<BoolVector,bool>>(),
+                new MZO_WWOAlg<WarehouseRoutingProblem,VecSolution<BoolVector,bool>>(),
+                new MZO_NWWOAlg<WarehouseRoutingProblem,VecSolution<BoolVector,bool>>()
+            };
+            for (int i = 0; i < algs.Length; i++)
+            {
+                lbAlgs.Items.Add(algs[i]);
+            }
+            // Selecting the last item first keeps it as the anchor, then every algorithm is
+            // preselected.
+            lbAlgs.SelectedItem = lbAlgs.Items[lbAlgs.Items.Count - 1];
+            lbAlgs.SelectAll();
+            lbAlgs.Focus();
+            #endregion
+        }
+
+        private void CmbProblems_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            problem = cmbProblems.SelectedItem as WarehouseRoutingProblem;
+        }
+
+        void btnClear_Click(object sender, RoutedEventArgs e)
+        {
+            tbResult.Clear();
+            // Clearing also drops the chosen problem, not just the text.
+            problem = null;
+        }
+
+        private void btnAlgSel_Click(object sender, RoutedEventArgs e)
+        {
+        }
+
+        private void rbMaxIters_Checked(object sender, RoutedEventArgs e)
+        {
+            tbMaxIters.IsEnabled = true;
+            tbMaxNfes.IsEnabled = false;
+        }
+
+        private void rbMaxIters_Unchecked(object sender, RoutedEventArgs e)
+        {
+            tbMaxIters.IsEnabled = false;
+            tbMaxNfes.IsEnabled = true;
+        }
+
+        private void chkPorg_Checked(object sender, RoutedEventArgs e)
+        {
+            tbIntvs.IsEnabled = true;
+        }
+
+        private void chkPorg_Unchecked(object sender, RoutedEventArgs e)
+        {
+            tbIntvs.IsEnabled = false;
+        }
+
+        void btnRun_Click(object sender, RoutedEventArgs e)
+        {
+            if (lbAlgs.SelectedIndex == -1)
+            {
+                MessageBox.Show("请选择至少一个算法");
+                return;
+            }
+            // int.Parse throws on empty or non-numeric text; none of these inputs is validated
+            // first.
+            int runs = int.Parse(tbRuns.Text);
+            int upper = (rbMaxIters.IsChecked == true ? int.Parse(tbMaxIters.Text) : int.Parse(tbMaxNfes.Text));
+            // Zero means no progress recording when the box is unchecked.
+            int interval = chkPorg.IsChecked == true ? int.Parse(tbIntvs.Text) : 0;
+            // With a progress interval, upper/interval progress columns are produced per run; 670
+            // is the limit checked here, e.g. 10000 iterations at interval 10 gives 1000 columns
+            // and asks before continuing.
+            if(interval>0&&(upper/interval>670))		//防止列数溢出
+            {
+                if (MessageBox.Show("详细数据列数超过670,是否继续?", "提示", MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
+                    return;
+            }
+
+            // The factory is rebuilt on every run from the current problem, which is null after
+            // Clear until the combo selection changes again.
+            factory = new MBoolVectorSolutionFactory<WarehouseRoutingProblem, VecSolution<BoolVector, bool>>(problem, 0);
+            cAlgs = new EAlg<WarehouseRoutingProblem, VecSolution<BoolVector, bool>, BoolVector, bool>[lbAlgs.SelectedItems.Count];
+            // testData is replaced on each click, so results from an earlier click are no longer
+            // held once a new run starts.
+            testData = new List<AlgTestData<WarehouseRoutingProblem, VecSolution<BoolVector, bool>, BoolVector, bool>>(cAlgs.Length);
+            for (int i = 0; i < cAlgs.Length; i++)
+                cAlgs[i] = lbAlgs.SelectedItems[i] as EAlg<WarehouseRoutingProblem, VecSolution<BoolVector, bool>, BoolVector, bool>;
+
+            for (int i = 0; i < cAlgs.Length; i++)
+            {
+                var alg = cAlgs[i];
+
+                var t = new Thread(() =>
+                {
+                    // The worker thread only queues the test onto the UI dispatcher, so every run
+                    // executes on the UI thread and selected algorithms run one after another,
+                    // blocking the window until each finishes.
+                    var ar = this.Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        testData.Add(AlgTestData<WarehouseRoutingProblem, VecSolution<BoolVector, bool>, BoolVector, bool>.Get(alg, problem, factory, runs, upper, interval, rbMaxNfes.IsChecked == true));
+                    }));
+                    // Completed is attached after BeginInvoke returns; the handler reads the last
+                    // entry of testData, so it reports whichever result was added most recently
+                    // rather than the one for this algorithm.
+                    ar.Completed += new EventHandler(ar_Completed);
+                });
+                t.Start();
+            }
+
+        }
+
+        void ar_Completed(object sender, EventArgs e)
+        {
+            tbResult.AppendText(testData[testData.Count - 1].ToString());
+        }
+
+        private void RbMaxNfes_Checked(object sender, RoutedEventArgs e)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace DraneTor.EvoAlg.Takes
+{
+    /// <summary>
+    /// An empty class with no members.
+    /// </summary>
+    internal class Take_WWO
+    {
+    }
+}
