@@ -144,8 +144,8 @@ namespace WarehouseRouting
                 // Both the demands file and the shelves file hold 50 rows, and the start file
                 // holds 5, matching the vehicle count argument.
                 if (_P02 == null)
-                    _P02 = new WarehouseRoutingProblem(100, 100, 50, 2, 1, 5, FromLibFile_s("lib\\5agvspb.txt", 5), 
-                        FromLibFile_d("lib\\P02\\demandsP02.txt", 50), FromLibFile("lib\\P02\\shelvesP02.txt", 50)) { Name = "P02" };
+                    _P02 = new WarehouseRoutingProblem(100, 100, 50, 2, 1, 5, FromLibFile_s("lib/5agvspb.txt", 5), 
+                        FromLibFile_d("lib/P02/demandsP02.txt", 50), FromLibFile("lib/P02/shelvesP02.txt", 50)) { Name = "P02" };
 
                 return _P02;
             }
@@ -158,8 +158,8 @@ namespace WarehouseRouting
             get
             {
                 if (_P03 == null)
-                    _P03 = new WarehouseRoutingProblem(100, 100, 50, 2, 1, 5, FromLibFile_s("lib\\5agvspb.txt", 5),
-                        FromLibFile_d("lib\\P03\\demandsP03.txt", 30), FromLibFile("lib\\P03\\shelvesP03.txt", 30)) { Name = "P03" };
+                    _P03 = new WarehouseRoutingProblem(100, 100, 50, 2, 1, 5, FromLibFile_s("lib/5agvspb.txt", 5),
+                        FromLibFile_d("lib/P03/demandsP03.txt", 30), FromLibFile("lib/P03/shelvesP03.txt", 30)) { Name = "P03" };
 
                 return _P03;
             }
@@ -172,8 +172,8 @@ namespace WarehouseRouting
             get
             {
                 if (_P04 == null)
-                    _P04 = new WarehouseRoutingProblem(100, 100, 50, 2, 1, 8, FromLibFile_s("lib\\8agvspb.txt", 8),
-                        FromLibFile_d("lib\\P04\\demandsP04.txt", 80), FromLibFile("lib\\P04\\shelvesP04.txt", 80)) { Name = "P04" };
+                    _P04 = new WarehouseRoutingProblem(100, 100, 50, 2, 1, 8, FromLibFile_s("lib/8agvspb.txt", 8),
+                        FromLibFile_d("lib/P04/demandsP04.txt", 80), FromLibFile("lib/P04/shelvesP04.txt", 80)) { Name = "P04" };
 
                 return _P04;
             }
@@ -186,8 +186,8 @@ namespace WarehouseRouting
             get
             {
                 if (_P05 == null)
-                    _P05 = new WarehouseRoutingProblem(100, 100, 50, 2, 1, 8, FromLibFile_s("lib\\8agvspb.txt", 8), 
-                        FromLibFile_d("lib\\P05\\demandsP05.txt", 60), FromLibFile("lib\\P05\\shelvesP05.txt", 60)) { Name = "P05" };
+                    _P05 = new WarehouseRoutingProblem(100, 100, 50, 2, 1, 8, FromLibFile_s("lib/8agvspb.txt", 8), 
+                        FromLibFile_d("lib/P05/demandsP05.txt", 60), FromLibFile("lib/P05/shelvesP05.txt", 60)) { Name = "P05" };
 
                 return _P05;
             }
@@ -200,8 +200,8 @@ namespace WarehouseRouting
             get
             {
                 if (_P06 == null)
-                    _P06 = new WarehouseRoutingProblem(100, 100, 50, 2, 1, 10, FromLibFile_s("lib\\10agvspb.txt", 10),
-                        FromLibFile_d("lib\\P06\\demandsP06.txt", 100), FromLibFile("lib\\P06\\shelvesP06.txt", 100)) { Name = "P06" };
+                    _P06 = new WarehouseRoutingProblem(100, 100, 50, 2, 1, 10, FromLibFile_s("lib/10agvspb.txt", 10),
+                        FromLibFile_d("lib/P06/demandsP06.txt", 100), FromLibFile("lib/P06/shelvesP06.txt", 100)) { Name = "P06" };
 
                 return _P06;
             }
@@ -214,8 +214,8 @@ namespace WarehouseRouting
             get
             {
                 if (_P07 == null)
-                    _P07 = new WarehouseRoutingProblem(200, 200, 50, 2, 1, 10, FromLibFile_s("lib\\10agvspb.txt", 10), 
-                        FromLibFile_d("lib\\P07\\demandsP07.txt", 120), FromLibFile("lib\\P07\\shelvesP07.txt", 120)) { Name = "P07" };
+                    _P07 = new WarehouseRoutingProblem(200, 200, 50, 2, 1, 10, FromLibFile_s("lib/10agvspb.txt", 10), 
+                        FromLibFile_d("lib/P07/demandsP07.txt", 120), FromLibFile("lib/P07/shelvesP07.txt", 120)) { Name = "P07" };
 
                 return _P07;
             }
@@ -228,8 +228,8 @@ namespace WarehouseRouting
             get
             {
                 if (_P08 == null)
-                    _P08 = new WarehouseRoutingProblem(50, 50, 50, 2, 1, 5, FromLibFile_s("lib\\5agvspb.txt", 5), 
-                        FromLibFile_d("lib\\P08\\demandsP08.txt", 30), FromLibFile("lib\\P08\\shelvesP08.txt", 30)) { Name = "P08" };
+                    _P08 = new WarehouseRoutingProblem(50, 50, 50, 2, 1, 5, FromLibFile_s("lib/5agvspb.txt", 5), 
+                        FromLibFile_d("lib/P08/demandsP08.txt", 30), FromLibFile("lib/P08/shelvesP08.txt", 30)) { Name = "P08" };
 
                 return _P08;
             }
@@ -242,8 +242,8 @@ namespace WarehouseRouting
             get
             {
                 if (_P09 == null)
-                    _P09 = new WarehouseRoutingProblem(50, 50, 50, 2, 1, 5, FromLibFile_s("lib\\5agvspb.txt", 5), 
-                        FromLibFile_d("lib\\P09\\demandsP09.txt", 50), FromLibFile("lib\\P09\\shelvesP09.txt", 50)) { Name = "P09" };
+                    _P09 = new WarehouseRoutingProblem(50, 50, 50, 2, 1, 5, FromLibFile_s("lib/5agvspb.txt", 5), 
+                        FromLibFile_d("lib/P09/demandsP09.txt", 50), FromLibFile("lib/P09/shelvesP09.txt", 50)) { Name = "P09" };
 
                 return _P09;
             }
@@ -256,8 +256,8 @@ namespace WarehouseRouting
             get
             {
                 if (_P10 == null)
-                    _P10 = new WarehouseRoutingProblem(50, 50, 50, 2, 1, 8, FromLibFile_s("lib\\8agvspb.txt", 8), 
-                        FromLibFile_d("lib\\P10\\demandsP10.txt", 60), FromLibFile("lib\\P10\\shelvesP10.txt", 60)) { Name = "P10" };
+                    _P10 = new WarehouseRoutingProblem(50, 50, 50, 2, 1, 8, FromLibFile_s("lib/8agvspb.txt", 8), 
+                        FromLibFile_d("lib/P10/demandsP10.txt", 60), FromLibFile("lib/P10/shelvesP10.txt", 60)) { Name = "P10" };
 
                 return _P10;
             }
@@ -270,8 +270,8 @@ namespace WarehouseRouting
             get
             {
                 if (_P11 == null)
-                    _P11 = new WarehouseRoutingProblem(50, 50, 50, 2, 1, 8, FromLibFile_s("lib\\8agvspb.txt", 8), 
-                        FromLibFile_d("lib\\P11\\demandsP11.txt", 80), FromLibFile("lib\\P11\\shelvesP11.txt", 80)) { Name = "P11" };
+                    _P11 = new WarehouseRoutingProblem(50, 50, 50, 2, 1, 8, FromLibFile_s("lib/8agvspb.txt", 8), 
+                        FromLibFile_d("lib/P11/demandsP11.txt", 80), FromLibFile("lib/P11/shelvesP11.txt", 80)) { Name = "P11" };
 
                 return _P11;
             }
@@ -284,8 +284,8 @@ namespace WarehouseRouting
             get
             {
                 if (_P12 == null)
-                    _P12 = new WarehouseRoutingProblem(200, 200, 50, 2, 1, 10, FromLibFile_s("lib\\10agvspb.txt", 10), 
-                        FromLibFile_d("lib\\P12\\demandsP12.txt", 150), FromLibFile("lib\\P12\\shelvesP12.txt", 150)) { Name = "P12" };
+                    _P12 = new WarehouseRoutingProblem(200, 200, 50, 2, 1, 10, FromLibFile_s("lib/10agvspb.txt", 10), 
+                        FromLibFile_d("lib/P12/demandsP12.txt", 150), FromLibFile("lib/P12/shelvesP12.txt", 150)) { Name = "P12" };
 
                 return _P12;
             }
@@ -298,8 +298,8 @@ namespace WarehouseRouting
             get
             {
                 if (_P13 == null)
-                    _P13 = new WarehouseRoutingProblem(200, 200, 50, 2, 1, 5, FromLibFile_s("lib\\5agvspb.txt", 5), 
-                        FromLibFile_d("lib\\P13\\demandsP13.txt", 50), FromLibFile("lib\\P13\\shelvesP13.txt", 50)) { Name = "P13" };
+                    _P13 = new WarehouseRoutingProblem(200, 200, 50, 2, 1, 5, FromLibFile_s("lib/5agvspb.txt", 5), 
+                        FromLibFile_d("lib/P13/demandsP13.txt", 50), FromLibFile("lib/P13/shelvesP13.txt", 50)) { Name = "P13" };
 
                 return _P13;
             }
@@ -311,11 +311,9 @@ namespace WarehouseRouting
         {
             get
             {
-                // The demand count of 40 and the shelf count of 30 differ here, unlike in the
-                // other cases.
                 if (_P14 == null)
-                    _P14 = new WarehouseRoutingProblem(200, 200, 50, 2, 1, 5, FromLibFile_s("lib\\5agvspb.txt", 5),
-                        FromLibFile_d("lib\\P14\\demandsP14.txt", 40), FromLibFile("lib\\P14\\shelvesP14.txt", 30)) { Name = "P14" };
+                    _P14 = new WarehouseRoutingProblem(200, 200, 50, 2, 1, 5, FromLibFile_s("lib/5agvspb.txt", 5),
+                        FromLibFile_d("lib/P14/demandsP14.txt", 30), FromLibFile("lib/P14/shelvesP14.txt", 30)) { Name = "P14" };
 
                 return _P14;
             }
@@ -328,8 +326,8 @@ namespace WarehouseRouting
             get
             {
                 if (_P15 == null)
-                    _P15 = new WarehouseRoutingProblem(200, 200, 50, 2, 1, 8, FromLibFile_s("lib\\8agvspb.txt", 8), 
-                        FromLibFile_d("lib\\P15\\demandsP15.txt", 60), FromLibFile("lib\\P15\\shelvesP15.txt", 60)) { Name = "P15" };
+                    _P15 = new WarehouseRoutingProblem(200, 200, 50, 2, 1, 8, FromLibFile_s("lib/8agvspb.txt", 8), 
+                        FromLibFile_d("lib/P15/demandsP15.txt", 60), FromLibFile("lib/P15/shelvesP15.txt", 60)) { Name = "P15" };
 
                 return _P15;
             }
@@ -342,8 +340,8 @@ namespace WarehouseRouting
             get
             {
                 if (_P16 == null)
-                    _P16 = new WarehouseRoutingProblem(200, 200, 50, 2, 1, 8, FromLibFile_s("lib\\8agvspb.txt", 8), 
-                        FromLibFile_d("lib\\P16\\demandsP16.txt", 80), FromLibFile("lib\\P16\\shelvesP16.txt", 80)) { Name = "P16" };
+                    _P16 = new WarehouseRoutingProblem(200, 200, 50, 2, 1, 8, FromLibFile_s("lib/8agvspb.txt", 8), 
+                        FromLibFile_d("lib/P16/demandsP16.txt", 80), FromLibFile("lib/P16/shelvesP16.txt", 80)) { Name = "P16" };
 
                 return _P16;
             }
@@ -356,8 +354,8 @@ namespace WarehouseRouting
             get
             {
                 if (_P17 == null)
-                    _P17 = new WarehouseRoutingProblem(200, 200, 50, 2, 1, 8, FromLibFile_s("lib\\8agvspb.txt", 8),
-                        FromLibFile_d("lib\\P17\\demandsP17.txt", 100), FromLibFile("lib\\P17\\shelvesP17.txt", 100)) { Name = "P17" };
+                    _P17 = new WarehouseRoutingProblem(200, 200, 50, 2, 1, 8, FromLibFile_s("lib/8agvspb.txt", 8),
+                        FromLibFile_d("lib/P17/demandsP17.txt", 100), FromLibFile("lib/P17/shelvesP17.txt", 100)) { Name = "P17" };
 
                 return _P17;
             }

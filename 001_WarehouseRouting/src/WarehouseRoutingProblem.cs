@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DraneTor.EvoAlg;
 using DraneTor.EvoAlg.MZOProg;
-using DraneTor.EvoPara;
 
 namespace WarehouseRouting
 {
@@ -82,7 +81,7 @@ namespace WarehouseRouting
             RectPathProblem rp = new RectPathProblem(this.locations, this.shelve_cols, this.shelve_rows, nodeIndex.ToArray());
             LocationD startLocation = this.pbs[agvIndex];
             TSAlg TsRP;
-            TsRP = new TSAlg(rp, this.shelve_cols, this.shelve_rows, startLocation, maxiter: 100);
+            TsRP = new TSAlg(rp, this.shelve_cols, this.shelve_rows, startLocation, iters: 100);
             // The tour cost from the solver is in grid distance; dividing by v turns it into time.
             double cost = TsRP.Solve().Cost / this.v;
             int[] path = TsRP.Solve().Path;

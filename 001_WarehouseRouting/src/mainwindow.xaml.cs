@@ -1,6 +1,5 @@
+using DraneTor;
 using DraneTor.EvoAlg;
-using DraneTor.EvoAlg.CoreAlg;
-using DraneTor.EvoAlg.Helper;
 using DraneTor.EvoAlg.MZOProg;
 using Microsoft.Win32;
 using System;
@@ -21,6 +20,7 @@ namespace WarehouseRouting
         WarehouseRoutingProblem problem;
         EAlg<WarehouseRoutingProblem, VecSolution<BoolVector, bool>, BoolVector, bool>[] algs;
         EAlg<WarehouseRoutingProblem, VecSolution<BoolVector, bool>, BoolVector, bool>[] cAlgs;
+        List<AlgTestData<WarehouseRoutingProblem, VecSolution<BoolVector, bool>, BoolVector, bool>> testData;
         Random rand;
 
         public MainWindow()
@@ -76,8 +76,8 @@ namespace WarehouseRouting
         void btnClear_Click(object sender, RoutedEventArgs e)
         {
             tbResult.Clear();
-            // Clearing also drops the chosen problem, not just the text.
-            problem = null;
+            // Clearing also drops the results, not just the text; the chosen problem stays.
+            testData = null;
         }
 
         private void btnAlgSel_Click(object sender, RoutedEventArgs e)
@@ -128,8 +128,7 @@ namespace WarehouseRouting
                     return;
             }
 
-            // The factory is rebuilt on every run from the current problem, which is null after
-            // Clear until the combo selection changes again.
+            // The factory is rebuilt on every run from the current problem.
             factory = new MBoolVectorSolutionFactory<WarehouseRoutingProblem, VecSolution<BoolVector, bool>>(problem, 0);
             cAlgs = new EAlg<WarehouseRoutingProblem, VecSolution<BoolVector, bool>, BoolVector, bool>[lbAlgs.SelectedItems.Count];
             // testData is replaced on each click, so results from an earlier click are no longer
@@ -169,6 +168,37 @@ namespace WarehouseRouting
         private void RbMaxNfes_Checked(object sender, RoutedEventArgs e)
         {
 
+        }
+
+        private void btnExport_Click(object sender, RoutedEventArgs e)
+        {
+            // Nothing has been run since the start or the last Clear.
+            if (testData == null || testData.Count == 0)
+                return;
+            SaveFileDialog dialog = new SaveFileDialog() { Filter = "Excel (*.xlsx)|*.xlsx" };
+            if (dialog.ShowDialog() != true)
+                return;
+
+            Excel.Application excelApp = null;
+            Excel.Workbook workBook = null;
+            try
+            {
+                excelApp = new Excel.Application();
+                excelApp.Visible = false;
+                // One worksheet per tested algorithm.
+                excelApp.SheetsInNewWorkbook = testData.Count;
+                workBook = excelApp.Workbooks.Add(Type.Missing);
+                for (int i = 0; i < testData.Count; i++)
+                    testData[i].WriteExcel((Excel.Worksheet)workBook.Sheets[i + 1]);
+                workBook.SaveAs(dialog.FileName);
+                workBook.Close();
+                excelApp.Quit();
+            }
+            finally
+            {
+                EvoAlgUtility.ReleaseCOM(workBook);
+                EvoAlgUtility.ReleaseCOM(excelApp);
+            }
         }
     }
 }

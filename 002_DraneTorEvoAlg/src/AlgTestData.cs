@@ -94,24 +94,13 @@ namespace DraneTor.EvoAlg
             }
             else
             {
-                // Two-letter names for column number col + 1. For example, col = 30 gives (31 / 26
-                // = 1 → 'A') and (31 % 26 = 5 → 'E'), so "AE".
-                colEnd = string.Format("{0}{1}", (char)(65 + (col + 1) / 26 - 1), (char)(65 + (col + 1) % 26 - 1));
-                if (col % 26 > 1)
-                {
-                    colLast = string.Format("{0}{1}", (char)(65 + (col + 1) / 26 - 1), (char)(65 + (col + 1) % 26 - 2));
-                }
+                // Two-letter names for column numbers col + 1 and col (26 is "Z"). For example,
+                // col = 30 gives (30 / 26 = 1 → 'A') and (30 % 26 = 4 → 'E'), so "AE", and "AD".
+                colEnd = string.Format("{0}{1}", (char)(64 + col / 26), (char)(65 + col % 26));
+                if (col > 26)
+                    colLast = string.Format("{0}{1}", (char)(64 + (col - 1) / 26), (char)(65 + (col - 1) % 26));
                 else
-                {
-                    if ((col + 1) / 26 > 1)
-                    {
-                        colLast = string.Format("{0}Z", (char)(65 + (col + 1) / 26 - 2));
-                    }
-                    else
-                    {
-                        colLast = "Z";
-                    }
-                }
+                    colLast = "Z";
             }
             
             sheet.get_Range("A2").Value2 = "r1";
@@ -152,9 +141,9 @@ namespace DraneTor.EvoAlg
 
         /// <summary>
         /// `upper` is an iteration budget, or an evaluation budget when byNfe is set. With interval
-        /// 0, each row holds the final best and Nfe. Otherwise each row holds checkpoint samples,
-        /// then `num` in the column after them. Example: upper = 100 and interval = 10 give 12
-        /// columns, with headers 0..100 over the first 11.
+        /// 0, each row holds the final best and `num`, the run's time in ms. Otherwise each row
+        /// holds checkpoint samples, then `num` in the column after them. Example: upper = 100 and
+        /// interval = 10 give 12 columns, with headers 0..100 over the first 11.
         /// </summary>
         public static AlgTestData<P, S, R, e> Get(EAlg<P, S, R, e> alg, P problem, SolutionFactory<P, S, R> factory, 
                                         int runs, int upper, int interval = 10, bool byNfe = false)
@@ -184,7 +173,7 @@ namespace DraneTor.EvoAlg
 
                     best[i] = bests.Fit;
                     testdata.data[i + 1, 0] = best[i];
-                    testdata.data[i + 1, 1] = alg.Nfe;
+                    testdata.data[i + 1, 1] = num;
                     testdata.meanBest += best[i];
 
                     alg.Reset();

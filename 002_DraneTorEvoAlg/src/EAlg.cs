@@ -547,9 +547,10 @@ namespace DraneTor.EvoAlg
             Stopwatch sw = new Stopwatch();
             sw.Start();
             InitPop();
-            // <= also runs the iteration at which iter equals iters. A sample is recorded whenever
-            // iter is a multiple of interval, so interval must not be 0.
-            while (iter <= iters)
+            // Samples are taken at iteration 0 and whenever iter is a multiple of interval, up to
+            // iters, so interval must not be 0.
+            data.Add(best.Fit);
+            while (iter < iters)
             {
                 Calculate();
                 Evolve();

@@ -16,6 +16,7 @@ namespace DraneTor.EvoAlg.BBO
         protected double[] immrs;
         protected double[] emrs;
         public abstract S Mutate(S sol, int index);
+        public abstract S Migrate(S sol, int index);
 
         public double MutationRate { get; set; }
 

@@ -51,6 +51,28 @@ namespace DraneTor.EvoAlg.DE
             ++iter;
         }
 
+        /// <summary>
+        /// DE/rand/1 with binomial crossover on a clone of sol: dimension R is always crossed, the
+        /// others with CrossRate, and each crossed one is repaired.
+        /// </summary>
+        public virtual S DiffEvolve(S sol, int index)
+        {
+            var child = new S { Content = sol.Content.Clone() };
+            var r = RandomSelectThreeIndices(pop.Length, index);
+            int R = Rand.Next(Problem.Dimension);
+            for (int d = 0; d < Problem.Dimension; d++)
+            {
+                if (R == d || Rand.NextDouble() < CrossRate)
+                {
+                    e oldv = child.Content[d];
+                    child.Content[d] = Increase(pop[r.Item1].Content[d], ScalingF * Difference(pop[r.Item2].Content[d], pop[r.Item3].Content[d]));
+                    Repair(child, index, d, oldv);
+                }
+            }
+            Evaluate(child);
+            return child;
+        }
+
         #region Abstract Methods
 
         public abstract double Difference(e pos1, e pos2);

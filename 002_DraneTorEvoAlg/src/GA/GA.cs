@@ -13,6 +13,7 @@ namespace DraneTor.EvoAlg.GA
 	{
         protected double[] pbs;
         public abstract S Mutate(S sol, int index);
+        public abstract Tuple<S, S> Crossover(S sol1, S sol2);
 
         public double MutationRate { get; set; }
 

@@ -69,6 +69,8 @@ namespace DraneTor.EvoAlg.IntDivision
 
         public override double MoveB(S sol, int index, int d)
         {
+            // The fitness before the move, given back when the move is undone.
+            double fit = sol.Fit;
             // First branch moves beta units from d to a random other part, which leaves the sum
             // unchanged, only when d holds more than beta.
             if (Rand.Next() % 2 == 0 && sol.Content[d] > beta)
@@ -77,10 +79,11 @@ namespace DraneTor.EvoAlg.IntDivision
                 sol.Content[d] -= beta;
                 sol.Content[pos] += beta;
                 // The move is undone when the new fitness is worse than the stored one.
-                if (Evaluate(sol) > sol.Fit)
+                if (Evaluate(sol) > fit)
                 {
                     sol.Content[d] += beta;
                     sol.Content[pos] -= beta;
+                    sol.Fit = fit;
                 }
             }
             else
@@ -91,11 +94,12 @@ namespace DraneTor.EvoAlg.IntDivision
                 sol.Content[d] += move;
                 // The repair returns each part's change so the whole move can be reverted below.
                 int[] meterages = Problem.RepairAt(this, sol, d, move);
-                if (Evaluate(sol) > sol.Fit)
+                if (Evaluate(sol) > fit)
                 {
                     sol.Content[d] -= move;
                     for (int i = 0; i < Problem.Dimension; ++i)
                         sol.Content[i] -= meterages[i];
+                    sol.Fit = fit;
                 }
             }
             return 0;

@@ -64,6 +64,8 @@ namespace DraneTor.EvoAlg.IntDivision
 
         public override double MoveB(S sol, int index, int d)
         {
+            // The fitness before the move, given back when the move is undone.
+            double fit = sol.Fit;
             // Shifting beta from d to a random other part keeps the sum; it needs d to hold more
             // than beta.
             if(Rand.Next() %2 ==0 && sol.Content[d] > beta)
@@ -72,10 +74,11 @@ namespace DraneTor.EvoAlg.IntDivision
                 sol.Content[d] -= beta;
                 sol.Content[pos] += beta;
                 // Worse fitness than the stored value undoes the shift.
-                if(Evaluate(sol) > sol.Fit)
+                if(Evaluate(sol) > fit)
                 {
                     sol.Content[d] += beta;
                     sol.Content[pos] -= beta;
+                    sol.Fit = fit;
                 }
             }
             else
@@ -88,11 +91,12 @@ namespace DraneTor.EvoAlg.IntDivision
                 // The per-part changes from repair are kept so a rejected move can be reversed
                 // exactly.
                 int[] meterages = Problem.RepairAt(this, sol, d, move);
-                if(Evaluate(sol) > sol.Fit)
+                if(Evaluate(sol) > fit)
                 {
                     sol.Content[d] -= move;
                     for (int i = 0; i < Problem.Dimension; ++i)
                         sol.Content[i] -= meterages[i];
+                    sol.Fit = fit;
                 }
             }
             return 0;

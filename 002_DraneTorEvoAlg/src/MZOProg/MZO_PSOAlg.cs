@@ -117,8 +117,8 @@ namespace DraneTor.EvoAlg.MZOProg
                 // because Shift mutates pop[i] in place.
                 if (this.pop[i].Fit < this.pbests[i].Fit)
                 {
-                    this.pbests[i] = this.pop[i].Clone();
-                    if (this.pop[i].Fit < this.best.Fit) this.best = this.pop[i].Clone();
+                    this.pbests[i] = ((ICloneable<S>)this.pop[i]).Clone();
+                    if (this.pop[i].Fit < this.best.Fit) this.best = ((ICloneable<S>)this.pop[i]).Clone();
 
                 }
             }

@@ -29,6 +29,8 @@ namespace DraneTor.EvoAlg.PSO
         public override void InitPop()
         {
             base.InitPop();
+            // A copy, as Evolve keeps it, so that moving pop[iBest] leaves the best found alone.
+            best = ((ICloneable<S>)best).Clone();
             // One velocity and one personal best per member, indexed like pop.
             velocities = new Vector[size];
             pbests = new S[size];
@@ -36,7 +38,7 @@ namespace DraneTor.EvoAlg.PSO
             {
                 velocities[i] = new Vector(Problem.Dimension);
                 // Clones, so later moves of pop[i] do not change its personal best.
-                pbests[i] = (pop[i]).Clone();
+                pbests[i] = ((ICloneable<S>)pop[i]).Clone();
             }
         }
         public override void Calculate()
@@ -58,6 +60,21 @@ namespace DraneTor.EvoAlg.PSO
         }
         public abstract e Increase(e pos, double v);
         public abstract void Repair(S sol, int index, int d, e oldv);
+        /// <summary>
+        /// Moves sol in place: new velocities first, then every dimension by its velocity.
+        /// </summary>
+        public virtual S Move(S sol, int index)
+        {
+            AdjustVelocity(sol, index);
+            for (int d = 0; d < Problem.Dimension; d++)
+            {
+                e oldv = sol.Content[d];
+                sol.Content[d] = Increase(sol.Content[d], velocities[index][d]);
+                Repair(sol, index, d, oldv);
+            }
+            Evaluate(sol);
+            return sol;
+        }
         public override void Evolve()
         {
             for (int i = 0; i < pop.Length; i++)
@@ -66,9 +83,9 @@ namespace DraneTor.EvoAlg.PSO
                 Move(pop[i], i);
                 if (pop[i].Fit < pbests[i].Fit)
                 {
-                    pbests[i] = (pop[i]).Clone();
+                    pbests[i] = ((ICloneable<S>)pop[i]).Clone();
                     if (pop[i].Fit < best.Fit)
-                        best = (pop[i]).Clone();
+                        best = ((ICloneable<S>)pop[i]).Clone();
                 }
             }
             iter++;

@@ -97,6 +97,7 @@ namespace DraneTor.EvoAlg.Perm
         }
         public override void Reset()
         {
+            base.Reset();
             alg.Reset();
         }
         public override S Solve(int iters)

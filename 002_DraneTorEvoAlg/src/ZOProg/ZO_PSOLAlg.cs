@@ -53,6 +53,8 @@ namespace DraneTor.EvoAlg.ZOProg
                 }
             }
             obest = best.Fit;
+            // A copy, as Evolve keeps it, so that moving pop[iBest] leaves the best found alone.
+            best = ((ICloneable<S>)best).Clone();
             // One velocity per particle with Dimension entries, matching the per-dimension update
             // in Move.
             velocities = new Vector[size];

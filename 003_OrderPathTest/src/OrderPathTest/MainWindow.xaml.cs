@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using Microsoft.Win32;
+using DraneTor;
 using DraneTor.EvoAlg;
 using DraneTor.EvoAlg.ZOProg;
 using Excel = Microsoft.Office.Interop.Excel;
@@ -36,6 +38,12 @@ namespace OrderPathTest {
         /// Rebuilt on each run from the list box selection, in selection order.
         /// </summary>
         EAlg<OrderSelection, VecSolution<BoolVector, bool>, BoolVector, bool>[]  cAlgs;//当前选中的算法
+
+        /// <summary>
+        /// Results of the last run, one entry per tested algorithm; null before the first run and
+        /// after a clear.
+        /// </summary>
+        List<AlgTestData<OrderSelection, VecSolution<BoolVector, bool>, BoolVector, bool>> testData;
 
         public MainWindow() {
             //初始化问题
@@ -202,6 +210,41 @@ namespace OrderPathTest {
             tbResult.Clear();
             // After a clear, testData is null until the next run builds a new list.
             this.testData = null;
+        }
+
+        //导出结果
+        private void btnExport_Click(object sender, RoutedEventArgs e) {
+            SaveFileDialog dialog = new SaveFileDialog() { Filter = "Text (*.txt)|*.txt" };
+            if (dialog.ShowDialog() == true)
+                File.WriteAllText(dialog.FileName, tbResult.Text);
+        }
+
+        //导出详细数据
+        private void btnExportData_Click(object sender, RoutedEventArgs e) {
+            // Nothing has been run since the start or the last clear.
+            if (testData == null || testData.Count == 0)
+                return;
+            SaveFileDialog dialog = new SaveFileDialog() { Filter = "Excel (*.xlsx)|*.xlsx" };
+            if (dialog.ShowDialog() != true)
+                return;
+
+            Excel.Application excelApp = null;
+            Excel.Workbook workBook = null;
+            try {
+                excelApp = new Excel.Application();
+                excelApp.Visible = false;
+                excelApp.SheetsInNewWorkbook = testData.Count;
+                workBook = excelApp.Workbooks.Add(Type.Missing);
+                for (int i = 0; i < testData.Count; i++)
+                    testData[i].WriteExcel((Excel.Worksheet)workBook.Sheets[i + 1]);
+                workBook.SaveAs(dialog.FileName);
+                workBook.Close();
+                excelApp.Quit();
+            }
+            finally {
+                EvoAlgUtility.ReleaseCOM(workBook);
+                EvoAlgUtility.ReleaseCOM(excelApp);
+            }
         }
     }
 }

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DraneTor.EvoAlg;
-using DraneTor.EvoAlg.Encode;
 using DraneTor.EvoAlg.ZOProg;
-using Random = DraneTor.EvoAlg.QMath.Rn;
 
 namespace OrderPathTest {
     /// <summary>

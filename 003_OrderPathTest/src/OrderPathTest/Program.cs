@@ -147,7 +147,7 @@ namespace OrderPathTest
             OrderPathSolution sol = ins.Solve();
             double fit = -sol.Fit;
             //best   
-            if (best == null || bestFit > fit)
+            if ((object)best == null || bestFit > fit)
             {
                 best = x;
                 bestFit = fit;

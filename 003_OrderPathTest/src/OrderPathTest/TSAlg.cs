@@ -222,7 +222,8 @@ namespace OrderPathTest
         #region 解決
         /// <summary>
         /// Runs Iters rounds of Search from the greedy route; Search increments iter, so this loop
-        /// depends on it to stop.
+        /// depends on it to stop. A route of three points or fewer has no legal move, so it is not
+        /// searched.
         /// </summary>
         public OrderPathSolution Solve()
         {
@@ -241,7 +242,7 @@ namespace OrderPathTest
             while (true)
             {
                 
-                    if (iter > Iters) break;               
+                    if (iter > Iters || sol.Path.Length <= 3) break;               
                 sol = Search(sol);
                 Console.Write(iter-1 + ":best:");
                 foreach (Point item in best.Path)
