@@ -60,7 +60,7 @@ namespace ScientificComputing.Tests
         /// Two runs of four iterations, sampled every two: each run row holds the samples at
         /// iterations 0, 2 and 4 and then the time; the best never gets worse than the random start.
         /// </summary>
-        static AlgTestData<P, S, R, E> Run<P, S, R, E>(EAlg<P, S, R, E> alg, P problem, SolutionFactory<P, S, R> factory)
+        static void Run<P, S, R, E>(EAlg<P, S, R, E> alg, P problem, SolutionFactory<P, S, R> factory)
             where P : IProblem<S, R> where S : class, ISolution<R>, new() where R : IVector<E>
         {
             var data = AlgTestData<P, S, R, E>.Get(alg, problem, factory, 2, 4, 2);
@@ -73,7 +73,6 @@ namespace ScientificComputing.Tests
             }
             Assert.False(double.IsNaN(data.Median) || double.IsNaN(data.MeanBest) || double.IsNaN(data.Std), alg.Name);
             Assert.StartsWith(alg.Name, data.ToString());
-            return data;
         }
 
         [Fact]
