@@ -164,12 +164,12 @@ namespace ScientificComputing.Tests
         {
             var problem = new NumOptProblem<NumSol>(x => x.Sum(v => (v - 0.5) * (v - 0.5)), 4);
             var data = AlgTestData<NumOptProblem<NumSol>, NumSol, Vector, double>.Get(new Num_DEAlg<NumSol>(), problem,
-                new VectorSolutionFactory<NumOptProblem<NumSol>, NumSol>(problem), 2, 600, 200, true);
-            Assert.Equal(new object[] { 0, 200, 400, 600, null }, Enumerable.Range(0, 5).Select(c => data.Data[0, c]));
+                new VectorSolutionFactory<NumOptProblem<NumSol>, NumSol>(problem), 2, 600, 50, true);
+            Assert.Equal(Enumerable.Range(0, 13).Select(c => (object)(c * 50)).Append(null), Enumerable.Range(0, 14).Select(c => data.Data[0, c]));
             for (int run = 1; run <= 2; run++)
             {
-                Assert.All(Enumerable.Range(0, 4), c => Assert.IsType<double>(data.Data[run, c]));
-                Assert.InRange((long)data.Data[run, 4], 1, 600);
+                Assert.All(Enumerable.Range(0, 13), c => Assert.IsType<double>(data.Data[run, c]));
+                Assert.InRange((long)data.Data[run, 13], 1, 600);
             }
         }
     }

@@ -654,10 +654,9 @@ namespace DraneTor.EvoAlg
             {
                 Calculate();
                 Evolve();
-                // Records at most one sample per window [interval * i, interval * (i + 1)).
-                // Example: with interval 1000 and size 30, nfe 60 fills window 0, and nfe 1020
-                // later fills window 1.
-                if(nfe >= interval * i && nfe < interval * (i+1))
+                // Every window start interval * i that nfe has reached, up to nfes, gets the best so far.
+                // Example: with interval 50 and size 30, nfe 60 fills windows 0 and 50.
+                while (nfe >= interval * i && interval * i <= nfes)
                 {
                     data.Add(best.Fit);
                     ++i;
@@ -698,7 +697,7 @@ namespace DraneTor.EvoAlg
                 // nfes when the threshold is never met.
                 if (num < 0 && best.Fit <= th)
                     num = nfe;
-                if (nfe >= interval * i && nfe < interval * (i + 1))
+                while (nfe >= interval * i && interval * i <= nfes)
                 {
                     data.Add(best.Fit);
                     ++i;
