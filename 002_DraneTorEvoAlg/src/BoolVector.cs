@@ -68,7 +68,7 @@ namespace DraneTor.EvoAlg
 
         public override int GetHashCode()
         {
-            return values.GetHashCode();
+            return StructuralComparisons.StructuralEqualityComparer.GetHashCode(values);
         }
 
         public IEnumerator<bool> GetEnumerator()

@@ -179,7 +179,7 @@ namespace DraneTor.EvoAlg
         }
 
         /// <summary>
-        /// Needs size ≥ 1. Starts with pop[0] as both best and worst. A member that improves best
+        /// Needs size ≥ 1. Starts with pop[0] as both best and worst, at index 0. A member that improves best
         /// cannot also exceed worst, since best ≤ worst.
         /// </summary>
         public virtual void InitPop()
@@ -187,6 +187,7 @@ namespace DraneTor.EvoAlg
             pop = Factory.CreatePop(size);
             Evaluate(pop[0]);
             worst = best = pop[0];
+            iBest = iWorst = 0;
             for (int i = 1; i < size; i++)
             {
                 Evaluate(pop[i]);
@@ -262,13 +263,14 @@ namespace DraneTor.EvoAlg
 
         /// <summary>
         /// Removes the worst member by moving the last member into its slot and truncating. This
-        /// changes the index of that moved member. At most one member is removed per call, never
-        /// below SizeMin.
+        /// changes the index of that moved member, and iBest follows it. At most one member is
+        /// removed per call, never below SizeMin.
         /// </summary>
         public virtual void ReduceSize()
         {
             if (pop.Length > SizeMin)
             {
+                if (iBest == pop.Length - 1) iBest = iWorst;
                 if (iWorst != pop.Length - 1) pop[iWorst] = pop[pop.Length - 1];
                 pop = pop.Take(pop.Length - 1).ToArray();
                 UpdateWorst();

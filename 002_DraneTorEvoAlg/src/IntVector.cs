@@ -77,7 +77,7 @@ namespace DraneTor.EvoAlg {
             return (object)v != null && (this == v);
         }
         public override int GetHashCode() {
-            return values.GetHashCode();
+            return StructuralComparisons.StructuralEqualityComparer.GetHashCode(values);
         }
         #endregion
         #region ICollection<T> Methods
@@ -155,7 +155,7 @@ namespace DraneTor.EvoAlg {
         public double Norm() {
             double s = 0;
             for (int i = 0; i < values.Length; i++) {
-                s += values[i] * values[i];
+                s += (double)values[i] * values[i];
             }
             return Math.Sqrt(s);
         }
@@ -238,7 +238,7 @@ namespace DraneTor.EvoAlg {
                 throw new ArgumentException("Inequal lengthes");
             double s = 0;
             for (int i = 0; i < v1.values.Length; i++)
-                s += (v1.values[i] * v2.values[i]);
+                s += ((double)v1.values[i] * v2.values[i]);
             return s;
         }
 

@@ -14,6 +14,10 @@ namespace DraneTor.EvoAlg {
         /// public constructors copy.
         /// </summary>
         internal double[] values;
+        /// <summary>
+        /// One generator for every CreateRandom call, so calls close together differ.
+        /// </summary>
+        static readonly Random random = new Random();
 
         #region Indexer and Properties
         /// <summary>
@@ -66,7 +70,7 @@ namespace DraneTor.EvoAlg {
             return (object)v != null && (this == v);
         }
         public override int GetHashCode() {
-            return values.GetHashCode();
+            return StructuralComparisons.StructuralEqualityComparer.GetHashCode(values);
         }
         #endregion
         #region ICollection<T> Methods
@@ -290,9 +294,8 @@ namespace DraneTor.EvoAlg {
         /// <param name="upper">Upper bound of the random number, sampled from [lower, upper).</param>
         /// <returns></returns>
         public static Vector CreateRandom(int len, double lower = 0.0, double upper = 1.0) {
-            // A fresh clock-seeded Random is made on every call, so results cannot be reproduced
-            // from a seed.
-            Random r = new Random((int)DateTime.Now.Ticks);
+            // Draws from the shared generator, so results cannot be reproduced from a seed.
+            Random r = random;
             var v = new Vector();
             v.values = new double[len];
             for (int i = 0; i < len; i++) {

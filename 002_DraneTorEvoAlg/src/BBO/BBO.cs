@@ -66,9 +66,7 @@ namespace DraneTor.EvoAlg.BBO
                 }
                 else if (pop[i] != best && Rand.NextDouble() < MutationRate)
                 {
-                    Mutate(pop[i], i);
-                    // Mutate's result is not kept here, so it only matters if it changes pop[i] in
-                    // place.
+                    pop[i] = Mutate(pop[i], i);
                     if (pop[i].Fit > worst.Fit)
                         worst = pop[i];
                 }

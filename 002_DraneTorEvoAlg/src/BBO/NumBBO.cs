@@ -14,7 +14,7 @@ namespace DraneTor.EvoAlg.BBO
 
         public Num_BBOAlg(NumOptProblem<S> problem, int seed = 0) : base(problem, seed)
         {
-            Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem);
+            Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem, seed);
         }
 
         public override void SetFactory()
@@ -42,7 +42,7 @@ namespace DraneTor.EvoAlg.BBO
 
         public Num_BlendBBOAlg(NumOptProblem<S> problem, int seed = 0) : base(problem, seed)
         {
-            Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem);
+            Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem, seed);
         }
 
         public override void SetFactory()

@@ -11,7 +11,7 @@ namespace DraneTor.EvoAlg.BBO
     {
         public Num_EBOAlg() { }
         public Num_EBOAlg(NumOptProblem<S> problem, int seed = 0) : base(problem, seed)
-        { Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem, 0); }
+        { Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem, seed); }
         public override void SetFactory()
         {
             // The factory needs the problem's bounds, so it must come after Problem is assigned.

@@ -18,7 +18,7 @@ namespace DraneTor.EvoAlg.BBO
         public Num_LocalBBOAlg(NumOptProblem<S> problem, int seed = 0) : base(problem, seed)
         {
             FunSetToplogy = SetRandomTopology(this.Rand, 3);
-            Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem, 0);
+            Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem, seed);
         }
         public override void SetFactory()
         {

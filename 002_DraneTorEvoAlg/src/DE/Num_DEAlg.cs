@@ -12,7 +12,7 @@ namespace DraneTor.EvoAlg.DE
 
         public Num_DEAlg(NumOptProblem<S> problem, int seed = 0) : base(problem, seed)
         {
-            Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem);
+            Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem, seed);
         }
 
         public override void SetFactory()

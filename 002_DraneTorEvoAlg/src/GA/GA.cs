@@ -53,15 +53,16 @@ namespace DraneTor.EvoAlg.GA
                 if (npop[i].Fit < best.Fit)
                     best = npop[i];
                 else if (pop[i] != best && Rand.NextDouble() < MutationRate)
-                    Mutate(npop[i], i);
+                    npop[i] = Mutate(npop[i], i);
 
-                // The second child goes to the next slot; an odd population size makes this index
-                // run past the end of the array.
-                npop[++i] = nsols.Item2;
+                // The second child goes to the next slot; with an odd population size the last
+                // pair has no slot for it.
+                if (++i == npop.Length) break;
+                npop[i] = nsols.Item2;
                 if (npop[i].Fit < best.Fit)
                     best = npop[i];
                 else if (pop[i] != best && Rand.NextDouble() < MutationRate)
-                    Mutate(npop[i], i);
+                    npop[i] = Mutate(npop[i], i);
 
                 ++i;
             }

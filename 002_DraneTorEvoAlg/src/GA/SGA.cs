@@ -51,7 +51,7 @@ namespace DraneTor.EvoAlg.GA
                 if (npop[i].Fit < best.Fit)
                     best = npop[i];
                 else if (pop[i] != best && Rand.NextDouble() < MutationRate)
-                    Mutate(npop[i], i);
+                    npop[i] = Mutate(npop[i], i);
             }
 
             pop = npop;

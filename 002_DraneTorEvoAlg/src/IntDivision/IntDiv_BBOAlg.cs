@@ -12,7 +12,7 @@ namespace DraneTor.EvoAlg.IntDivision
         where S:VecSolution<IntVector,int>,new()
     {
         public IntDiv_BBOAlg() : base() { }
-        public IntDiv_BBOAlg(P problem, int seed = 0): base(problem,seed) { Factory=new IntDivisionSolutionFactory<P,S>(problem); }
+        public IntDiv_BBOAlg(P problem, int seed = 0): base(problem,seed) { Factory=new IntDivisionSolutionFactory<P,S>(problem, seed); }
         public override void SetFactory()
         {
             if (Problem == null) throw new ArgumentNullException("Please assign the problem instance before set the factory");

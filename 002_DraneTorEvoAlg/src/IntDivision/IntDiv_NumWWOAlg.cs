@@ -20,7 +20,7 @@ namespace DraneTor.EvoAlg.IntDivision
 
         public IntDiv_NumWWOAlg(P problem, int seed = 0) : base(problem, seed)
         {
-            Factory = new IntDivisionSolutionFactory<P, S>(problem);
+            Factory = new IntDivisionSolutionFactory<P, S>(problem, seed);
         }
 
         public override void SetFactory()

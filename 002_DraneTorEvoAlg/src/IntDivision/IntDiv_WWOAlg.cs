@@ -20,7 +20,7 @@ namespace DraneTor.EvoAlg.IntDivision
 
         public IntDiv_WWOAlg(P problem, int seed = 0) : base(problem, seed)
         {
-            Factory = new IntDivisionSolutionFactory<P, S>(problem);
+            Factory = new IntDivisionSolutionFactory<P, S>(problem, seed);
         }
 
         public override void SetFactory()
@@ -39,6 +39,7 @@ namespace DraneTor.EvoAlg.IntDivision
                 KLocal = Problem.Dimension - 1;
             // BetaMax is a quarter of the average, floored; it can be 0 when Avg is below 4.
             BetaMax = (int)Math.Floor(Problem.Avg / 4);
+            beta = BetaMax;
             BetaMin = 1;
         }
 

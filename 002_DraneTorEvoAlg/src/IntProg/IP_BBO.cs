@@ -22,7 +22,7 @@ namespace DraneTor.EvoAlg.IntProg
         /// <param name="seed">random seed</param>
         public IP_BBO(P problem, int seed = 0) : base(problem, seed)
         {
-            Factory = new IntVectorSolutionFactory<P, S>(problem);
+            Factory = new IntVectorSolutionFactory<P, S>(problem, seed);
         }
 
         public override void SetFactory()

@@ -22,7 +22,7 @@ namespace DraneTor.EvoAlg.IntProg
         /// and call the SetFactory method 
         /// Use this method will also call SetFactory.
         /// </summary>
-        public IP_DEAlg(P problem, int seed=0) : base(problem,seed) { Factory = new IntVectorSolutionFactory<P, S>(problem); }
+        public IP_DEAlg(P problem, int seed=0) : base(problem,seed) { Factory = new IntVectorSolutionFactory<P, S>(problem, seed); }
 
 
         /// <summary>

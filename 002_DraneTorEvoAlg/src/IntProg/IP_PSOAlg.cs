@@ -22,7 +22,7 @@ namespace DraneTor.EvoAlg.IntProg
         /// and call the SetFactory method 
         /// Use this method will also call SetFactory.
         /// </summary>
-        public IP_PSOAlg(P problem, int seed = 0) : base(problem,seed) { Factory = new IntVectorSolutionFactory<P, S>(problem); }
+        public IP_PSOAlg(P problem, int seed = 0) : base(problem,seed) { Factory = new IntVectorSolutionFactory<P, S>(problem, seed); }
         /// <summary>
         /// Be careful to call after assignment of the problem by AssignProblem method or using the proper constructor
         /// </summary>

@@ -10,7 +10,7 @@ namespace DraneTor.EvoAlg.IntProg
         where P : IntProgProblem<S>
         where S: VecSolution<IntVector,int>,new()
     {
-        protected IntVector sranges;
+        protected Vector sranges;
         protected double beta;
         /// <summary>
         /// This behaviour will call the virtual SetFactory method,
@@ -24,7 +24,7 @@ namespace DraneTor.EvoAlg.IntProg
         /// and call the SetFactory method 
         /// Use this method will also call SetFactory.
         /// </summary>
-        public IP_WWOAlg(P problem, int seed = 0) : base(problem,seed) { Factory = new IntVectorSolutionFactory<P, S>(problem); }
+        public IP_WWOAlg(P problem, int seed = 0) : base(problem,seed) { Factory = new IntVectorSolutionFactory<P, S>(problem, seed); }
         /// <summary>
         /// Be careful to call after assignment of the problem by AssignProblem method or using the proper constructor
         /// </summary>
@@ -48,7 +48,7 @@ namespace DraneTor.EvoAlg.IntProg
         {
             base.InitPop();
             beta = BetaMax;
-            sranges = beta * Problem.Ranges;
+            sranges = beta * (Vector)Problem.Ranges;
         }
 
         public override void Calculate()
@@ -59,7 +59,7 @@ namespace DraneTor.EvoAlg.IntProg
             // about 0.1255.
             if (nfes > 0) beta = BetaMax - (BetaMax - BetaMin) * nfe / nfes;
             else if (iters > 0) beta = BetaMax - (BetaMax - BetaMin) * iter / iters;
-            sranges = beta * Problem.Ranges;
+            sranges = beta * (Vector)Problem.Ranges;
         }
         
         public override double MoveP(S sol, int index, int d)

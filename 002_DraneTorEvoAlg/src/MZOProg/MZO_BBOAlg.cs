@@ -14,7 +14,7 @@ namespace DraneTor.EvoAlg.MZOProg
         public MZO_BBOAlg(P problem, int seed = 0)
             : base(problem, seed)
         {
-            Factory = new MBoolVectorSolutionFactory<P, S>(problem, 0);
+            Factory = new MBoolVectorSolutionFactory<P, S>(problem, seed);
         }
 
         public override void SetFactory()
@@ -74,7 +74,7 @@ namespace DraneTor.EvoAlg.MZOProg
                 }
                 else if (pop[i] != best && Rand.NextDouble() < MutationRate)
                 {
-                    Mutate(pop[i], i);
+                    pop[i] = Mutate(pop[i], i);
                     if (pop[i].Fit > worst.Fit) worst = pop[i];
                 }
             }

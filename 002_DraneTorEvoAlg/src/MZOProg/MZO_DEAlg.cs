@@ -14,7 +14,7 @@ namespace DraneTor.EvoAlg.MZOProg
         public MZO_DEAlg(P problem, int seed = 0)
             : base(problem, seed)
         {
-            Factory = new MBoolVectorSolutionFactory<P, S>(problem, 0);
+            Factory = new MBoolVectorSolutionFactory<P, S>(problem, seed);
         }
 
         public override void SetFactory()

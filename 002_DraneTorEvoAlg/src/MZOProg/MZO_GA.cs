@@ -14,7 +14,7 @@ namespace DraneTor.EvoAlg.MZOProg
         public MZO_GA(P problem, int seed = 0)
             : base(problem, seed)
         {
-            Factory = new MBoolVectorSolutionFactory<P, S>(problem, 0);
+            Factory = new MBoolVectorSolutionFactory<P, S>(problem, seed);
         }
         public override void SetFactory()
         {
@@ -61,7 +61,7 @@ namespace DraneTor.EvoAlg.MZOProg
                         }
                         else //put one
                         {
-                            for (int i = 1; i < alg.Problem.Row; i++)
+                            for (int i = 0; i < alg.Problem.Row; i++)
                             {
                                 if (sol1.Content[i*alg.Problem.Col + c]) sol1.Content[i*alg.Problem.Col + c] = false;
                             }
@@ -73,7 +73,7 @@ namespace DraneTor.EvoAlg.MZOProg
                     }
                 }
                 alg.Evaluate(sol1);
-                return sol;
+                return sol1;
             };
 
         /// <summary>
@@ -111,8 +111,8 @@ namespace DraneTor.EvoAlg.MZOProg
         }
 
         /// <summary>
-        /// Fills newPop two children per pass. An odd population length makes newPop[++i] run past
-        /// the end.
+        /// Fills newPop two children per pass; with an odd population length the last pass keeps
+        /// only the first child.
         /// </summary>
         public override void Evolve()
         {
@@ -129,12 +129,13 @@ namespace DraneTor.EvoAlg.MZOProg
                 // best is updated as each child is made, before the population is replaced.
                 if (newPop[i].Fit < best.Fit) best = newPop[i];
                 else if (pop[i] != best && Rand.NextDouble() < MutationRate)
-                    Mutate(newPop[i], i);
+                    newPop[i] = Mutate(newPop[i], i);
 
-                newPop[++i] = children.Item2;
+                if (++i == newPop.Length) break;
+                newPop[i] = children.Item2;
                 if (newPop[i].Fit < best.Fit) best = newPop[i];
                 else if (pop[i] != best && Rand.NextDouble() < MutationRate)
-                    Mutate(newPop[i], i);
+                    newPop[i] = Mutate(newPop[i], i);
                 ++i;
             }
 

@@ -14,7 +14,7 @@ namespace DraneTor.EvoAlg.MZOProg
         public MZO_NWWOAlg() : base() { }
         public MZO_NWWOAlg(P problem, int seed = 0) : base(problem, seed)
         {
-            Factory = new MBoolVectorSolutionFactory<P, S>(problem);
+            Factory = new MBoolVectorSolutionFactory<P, S>(problem, seed);
         }
         public override void SetFactory()
         {
@@ -30,6 +30,7 @@ namespace DraneTor.EvoAlg.MZOProg
             this.pop = Factory.CreatePop(size);
             Evaluate(pop[0]);
             this.worst = this.best = pop[0];
+            this.iBest = this.iWorst = 0;
             for (int i = 1; i < size; i++)
             {
                 Evaluate(pop[i]);
@@ -144,7 +145,7 @@ namespace DraneTor.EvoAlg.MZOProg
                         this.wavelengths[i] /= best.Fit + epsilon;
                         // The break count scales KLocal by how much better the new solution is. A
                         // Fit of zero or below uses Col/2 instead of the ratio.
-                        newSol = Break(newSol, i, newSol.Fit>0? (int)(KLocal * (best.Fit + epsilon) / (newSol.Fit + epsilon)):Problem.Col/2);
+                        pop[i] = newSol = Break(newSol, i, newSol.Fit>0? (int)(KLocal * (best.Fit + epsilon) / (newSol.Fit + epsilon)):Problem.Col/2);
                         best = pop[i];
                         this.iBest = i;
                         this.wavelengths[i] *= best.Fit + epsilon;

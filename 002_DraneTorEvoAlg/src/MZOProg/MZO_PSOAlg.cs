@@ -15,7 +15,7 @@ namespace DraneTor.EvoAlg.MZOProg
 
         public MZO_PSOAlg(P problem, int seed = 0):base(problem,seed)
         {
-            Factory = new MBoolVectorSolutionFactory<P, S>(problem);
+            Factory = new MBoolVectorSolutionFactory<P, S>(problem, seed);
         }
         
         public override void SetFactory()
@@ -53,12 +53,12 @@ namespace DraneTor.EvoAlg.MZOProg
 
 
         /// <summary>
-        /// Only the first Col entries of the velocity row are updated, and Difference is taken at
-        /// those same flat indices.
+        /// Every entry of the velocity row is updated, with Difference taken at the same flat
+        /// index.
         /// </summary>
         public virtual  void AdjustV(S sol, int index)
         {
-            for (int j = 0; j < Problem.Col; j++)
+            for (int j = 0; j < Problem.Dimension; j++)
             {
                 velocities[index][j] = wInertia * velocities[index][j] +
                     Rand.NextDouble() * CRate1 * Difference(pbests[index].Content[j], sol.Content[j])

@@ -15,7 +15,7 @@ namespace DraneTor.EvoAlg.MZOProg
 
         public MZO_WWOAlg(P problem, int seed = 0) : base(problem, seed)
         {
-            Factory = new MBoolVectorSolutionFactory<P, S>(problem);
+            Factory = new MBoolVectorSolutionFactory<P, S>(problem, seed);
         }
         public override void SetFactory()
         {
@@ -112,7 +112,7 @@ namespace DraneTor.EvoAlg.MZOProg
                     if (newSol.Fit < best.Fit)
                     {
                         this.wavelengths[i] /= best.Fit + epsilon;
-                        newSol = Break(newSol, i, newSol.Fit > 0 ? (int)(KLocal * (best.Fit + epsilon) / (newSol.Fit + epsilon)) : Problem.Col / 2);
+                        pop[i] = newSol = Break(newSol, i, newSol.Fit > 0 ? (int)(KLocal * (best.Fit + epsilon) / (newSol.Fit + epsilon)) : Problem.Col / 2);
                         best = newSol;
                         this.iBest = i;
                         this.wavelengths[i] *= best.Fit + epsilon;

@@ -21,6 +21,7 @@ namespace DraneTor.EvoAlg.PSO
 
         public override void SetParameters()
         {
+            base.SetParameters();
             CRate1 = 1.49445;
         }
 

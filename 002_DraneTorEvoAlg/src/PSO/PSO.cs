@@ -102,7 +102,7 @@ namespace DraneTor.EvoAlg.PSO
         public Num_PSOAlg() { }
         public Num_PSOAlg(NumOptProblem<S> problem, int seed = 0) : base(problem, seed)
         {
-            this.Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem, 0);
+            this.Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem, seed);
         }
         public override void SetFactory()
         {
@@ -140,7 +140,7 @@ namespace DraneTor.EvoAlg.PSO
         public Num_CLPSOAlg() { }
         public Num_CLPSOAlg(NumOptProblem<S> problem, int seed = 0) : base(problem, seed)
         {
-            this.Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem, 0);
+            this.Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem, seed);
         }
         public override void SetFactory()
         {

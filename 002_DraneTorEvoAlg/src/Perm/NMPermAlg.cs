@@ -48,17 +48,17 @@ namespace DraneTor.EvoAlg.Perm
         }
         public NMPermAlg(int seed = 0) : base(seed)
         {
-            this.alg = new A();
+            this.alg = new A() { Rand = Rand };
             Name = "NM" + alg.Name;
         }
         public NMPermAlg(P problem, int seed = 0) : base(problem, seed)
         {
-            this.alg = new A();
+            this.alg = new A() { Rand = Rand };
             Name = "NM" + alg.Name;
             // The inner problem scores a vector by the ordering it maps to, so both algorithms
             // compare the same fitness.
             alg.Problem = new NumOptProblem<VecSolution<Vector, double>>(EvaluateVector, Problem.Dimension);
-            alg.Factory = new VectorSolutionFactory<NumOptProblem<VecSolution<Vector, double>>, VecSolution<Vector, double>>(alg.Problem, 0);
+            alg.Factory = new VectorSolutionFactory<NumOptProblem<VecSolution<Vector, double>>, VecSolution<Vector, double>>(alg.Problem, seed);
         }
         public override void SetFactory()
         {

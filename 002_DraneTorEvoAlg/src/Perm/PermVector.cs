@@ -62,7 +62,7 @@ namespace DraneTor.EvoAlg.Perm
         }
         public override int GetHashCode()
         {
-            return values.GetHashCode();
+            return StructuralComparisons.StructuralEqualityComparer.GetHashCode(values);
         }
         public IEnumerator<int> GetEnumerator()
         {
@@ -118,6 +118,7 @@ namespace DraneTor.EvoAlg.Perm
         #region operator overiding
         public static bool operator ==(PermVector p1, PermVector p2)
         {
+            if (ReferenceEquals(p1, null) || ReferenceEquals(p2, null)) return ReferenceEquals(p1, p2);
             if (p1.n != p2.n) return false;
             for (int i = 0; i < p1.n; i++)
                 if (p1.values[i] != p2.values[i]) return false;

@@ -15,7 +15,7 @@ namespace DraneTor.EvoAlg.Perm
             : base(problem, seed)
         {
             // The factory always gets seed 0; the seed argument goes only to the base class.
-            this.Factory = new PermSolutionFactory<P, S>(problem, 0);
+            this.Factory = new PermSolutionFactory<P, S>(problem, seed);
         }
         public override void SetFactory()
         {

@@ -15,7 +15,7 @@ namespace DraneTor.EvoAlg.Perm
         public Perm_GA(P problem, int seed = 0)
             : base(problem, seed)
         {
-            this.Factory = new PermSolutionFactory<P, S>(problem, 0);
+            this.Factory = new PermSolutionFactory<P, S>(problem, seed);
         }
         public override void SetFactory()
         {

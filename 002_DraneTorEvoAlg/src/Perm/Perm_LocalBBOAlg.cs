@@ -17,7 +17,7 @@ namespace DraneTor.EvoAlg.Perm
         {
             // Migration neighbours come from the topology set here.
             FunSetToplogy = SetRandomTopology(Rand, 3);
-            Factory = new PermSolutionFactory<P, S>(problem, 0);
+            Factory = new PermSolutionFactory<P, S>(problem, seed);
         }
         public override void SetFactory()
         {

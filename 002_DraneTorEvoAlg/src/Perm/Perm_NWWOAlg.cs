@@ -14,7 +14,7 @@ namespace DraneTor.EvoAlg.Perm
         public Perm_NWWOAlg(P problem, int seed = 0)
             : base(problem, seed)
         {
-            Factory = new PermSolutionFactory<P, S>(problem, 0);
+            Factory = new PermSolutionFactory<P, S>(problem, seed);
         }
 
         public override void SetFactory()

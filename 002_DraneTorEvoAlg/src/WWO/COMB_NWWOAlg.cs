@@ -30,6 +30,7 @@ namespace DraneTor.EvoAlg.WWO {
       pop = Factory.CreatePop(this.size);
       Evaluate(pop[0]);
       worst = best = pop[0];
+      iBest = iWorst = 0;
       for (int i = 1; i < size; i++) {
         Evaluate(pop[i]);
         if (pop[i].Fit < best.Fit) {

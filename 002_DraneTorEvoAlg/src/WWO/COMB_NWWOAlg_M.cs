@@ -36,6 +36,7 @@ namespace DraneTor.EvoAlg.WWO
             this.pop = this.Factory.CreatePop(this.size);
             Evaluate(pop[0]);
             this.worst = this.best = pop[0];
+            this.iBest = this.iWorst = 0;
             for (int i = 1; i < size; i++)
             {
                 Evaluate(pop[i]);

@@ -119,7 +119,7 @@ namespace DraneTor.EvoAlg.WWO
                         // The break count grows as s gets closer to the old best: KLocal = 12, old
                         // best 10, s = 8 gives 15, then the cap at Dimension/2 applies. A
                         // non-positive s breaks the maximum.
-                        s = Break(s, i, s.Fit > 0d ? (int)(KLocal * (best.Fit + epsilon) / (s.Fit + epsilon)) : Problem.Dimension / 2);
+                        pop[i] = s = Break(s, i, s.Fit > 0d ? (int)(KLocal * (best.Fit + epsilon) / (s.Fit + epsilon)) : Problem.Dimension / 2);
                         best = s;
                         iBest = i;
                         wavelengths[i] *= (best.Fit + epsilon);
@@ -183,17 +183,20 @@ namespace DraneTor.EvoAlg.WWO
             base.InitPop();
         }
         /// <summary>
-        /// Removes the worst member by moving the last member into its slot and then truncating
-        /// pop. wavelengths and waveheights keep their length, so their tails go unused.
+        /// Removes the worst member by moving the last member, with its wavelength and height, into
+        /// its slot and then truncating pop. wavelengths and waveheights keep their length, so their
+        /// tails go unused. The variants without reflection have no heights.
         /// </summary>
         public override void ReduceSize()
         {
             if (pop.Length > SizeMin)
             {
+                if (iBest == pop.Length - 1) iBest = iWorst;
                 if (iWorst != pop.Length - 1)
                 {
                     pop[iWorst] = pop[pop.Length - 1];
                     wavelengths[iWorst] = wavelengths[pop.Length - 1];
+                    if (waveheights != null) waveheights[iWorst] = waveheights[pop.Length - 1];
                 }
                 pop = pop.Take(pop.Length - 1).ToArray();
                 UpdateWorst();
@@ -341,9 +344,7 @@ namespace DraneTor.EvoAlg.WWO
                     if (s.Fit < best.Fit)
                     {
                         wavelengths[i] /= (best.Fit + epsilon);
-                        s = Break(s, i, s.Fit > 0d ? (int)(KLocal * (best.Fit + epsilon) / (s.Fit + epsilon)) : Problem.Dimension / 2);
-                        // best points to the propagated member; the result of Break is dropped
-                        // here and only consumed evaluations.
+                        pop[i] = s = Break(s, i, s.Fit > 0d ? (int)(KLocal * (best.Fit + epsilon) / (s.Fit + epsilon)) : Problem.Dimension / 2);
                         best = pop[i];
                         iBest = i;
                         wavelengths[i] *= (best.Fit + epsilon);
@@ -410,7 +411,7 @@ namespace DraneTor.EvoAlg.WWO
         public Num_WWOAlg() : base() { }
         public Num_WWOAlg(NumOptProblem<S> problem, int seed = 0) : base(problem, seed)
         {
-            this.Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem, 0);
+            this.Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem, seed);
         }
         public double BetaMax { get; set; }
         public double BetaMin { get; set; }
@@ -529,7 +530,7 @@ namespace DraneTor.EvoAlg.WWO
         public Num_SimWWOAlg(NumOptProblem<S> problem, int seed = 0) : base(problem, seed)
         {
             gRand = new GaussRandom(seed);
-            Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem, 0);
+            Factory = new VectorSolutionFactory<NumOptProblem<S>, S>(problem, seed);
         }
         public override void SetFactory()
         {
@@ -631,6 +632,7 @@ namespace DraneTor.EvoAlg.WWO
         {
             if (pop.Length > SizeMin)
             {
+                if (iBest == pop.Length - 1) iBest = iWorst;
                 if (iWorst != pop.Length - 1)
                 {
                     pop[iWorst] = pop[pop.Length - 1];

@@ -26,7 +26,7 @@ namespace DraneTor.EvoAlg.ZOProg
         {
             // The factory must be set here because InitPop and migration build solutions through
             // it.
-            Factory = new BoolVectorSolutionFactory<P, S>(problem);
+            Factory = new BoolVectorSolutionFactory<P, S>(problem, seed);
         }
 
         public override void SetFactory()
@@ -39,13 +39,12 @@ namespace DraneTor.EvoAlg.ZOProg
 
         public override void InitPop()
         {
-            // Initial solutions hold 10 to 25 ones, but Migrate later caps them at 20, so early
-            // members may exceed the cap it enforces.
-            pop = Factory.CreatePop(size, 10, 25);
+            // Initial solutions hold 10 to 20 ones, the range that Migrate repairs to.
+            pop = Factory.CreatePop(size, 10, 20);
             Evaluate(pop[0]);
-            // Both extremes start at member 0, so iBest and iWorst keep their earlier values when
-            // member 0 is both best and worst.
+            // Both extremes start at member 0.
             best = worst = pop[0];
+            iBest = iWorst = 0;
             for (int i = 1; i < size; i++)
             {
                 Evaluate(pop[i]);

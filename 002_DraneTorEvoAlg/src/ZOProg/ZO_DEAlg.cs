@@ -14,7 +14,7 @@ namespace DraneTor.EvoAlg.ZOProg {
     public ZO_DEAlg(): base(0) { }
     public ZO_DEAlg(P problem, int seed = 0): base(problem, seed) {
       // The factory gets no seed, so its bits are clock-seeded whatever seed is passed.
-      this.Factory = new BoolVectorSolutionFactory<P, S>(problem);
+      this.Factory = new BoolVectorSolutionFactory<P, S>(problem, seed);
     }
 
     #region EAlg Implementations

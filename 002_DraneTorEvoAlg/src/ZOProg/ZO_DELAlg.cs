@@ -23,7 +23,7 @@ namespace DraneTor.EvoAlg.ZOProg
         public ZO_DELAlg(P problem, int seed = 0) : base(problem, seed)
         {
             // The factory must exist before the base algorithm creates solutions.
-            Factory = new BoolVectorSolutionFactory<P, S>(problem);
+            Factory = new BoolVectorSolutionFactory<P, S>(problem, seed);
         }
 
         public override void SetFactory()

@@ -26,7 +26,7 @@ namespace DraneTor.EvoAlg.ZOProg
         {
             // The factory supplies both the initial population and the empty children in
             // Crossover.
-            Factory = new BoolVectorSolutionFactory<P, S>(problem);
+            Factory = new BoolVectorSolutionFactory<P, S>(problem, seed);
         }
 
         public override void SetFactory()
@@ -42,6 +42,7 @@ namespace DraneTor.EvoAlg.ZOProg
             pop = Factory.CreatePop(size, 10, 20);
             Evaluate(pop[0]);
             best = worst = pop[0];
+            iBest = iWorst = 0;
             for (int i = 1; i < size; i++)
             {
                 Evaluate(pop[i]);
@@ -238,9 +239,7 @@ namespace DraneTor.EvoAlg.ZOProg
                 for (int i = 0; i < newDim; ++i) selection.Add(i);
                 for (int i = 0; i < newDim - 20; ++i)
                 {
-                    // Draws from a new Random, not alg.Rand, so this step does not follow the
-                    // algorithm's seed.
-                    int k = new Random().Next(selection.Count);
+                    int k = alg.Rand.Next(selection.Count);
                     selected[i] = selection[k];
                     // Removing the drawn entry keeps every pick distinct, so exactly newDim minus
                     // 20 ones are cleared.
@@ -268,8 +267,7 @@ namespace DraneTor.EvoAlg.ZOProg
                 for (int i = 0; i < ind.Count; ++i) selection.Add(i);
                 for (int i = 0; i < 10 - newDim; ++i)
                 {
-                    // Also uses a new Random, outside the seeded stream.
-                    int k = new Random().Next(selection.Count);
+                    int k = alg.Rand.Next(selection.Count);
                     selected[i] = selection[k];
                     selection.RemoveAt(k);
                 }

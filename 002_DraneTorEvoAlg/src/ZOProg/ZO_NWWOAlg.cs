@@ -13,7 +13,7 @@ namespace DraneTor.EvoAlg.ZOProg {
 
     public ZO_NWWOAlg() : base() { }
     public ZO_NWWOAlg(P problem, int seed = 0) : base(problem, seed) {
-      this.Factory = new BoolVectorSolutionFactory<P, S>(problem);
+      this.Factory = new BoolVectorSolutionFactory<P, S>(problem, seed);
     }
 
     #region EAlg Implementations

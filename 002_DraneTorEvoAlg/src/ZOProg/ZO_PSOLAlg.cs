@@ -24,7 +24,7 @@ namespace DraneTor.EvoAlg.ZOProg
         public ZO_PSOLAlg(P problem, int seed = 0) : base(problem, seed)
         {
             // The factory must exist before InitPop creates particles.
-            Factory = new BoolVectorSolutionFactory<P, S>(problem);
+            Factory = new BoolVectorSolutionFactory<P, S>(problem, seed);
         }
 
         public override void SetFactory()
@@ -38,6 +38,7 @@ namespace DraneTor.EvoAlg.ZOProg
             pop = Factory.CreatePop(size, 10, 20);
             Evaluate(pop[0]);
             best = worst = pop[0];
+            iBest = iWorst = 0;
             for (int i = 1; i < size; i++)
             {
                 Evaluate(pop[i]);
