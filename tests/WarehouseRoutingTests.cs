@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DraneTor.EvoAlg;
@@ -10,6 +11,20 @@ using Xunit;
 namespace ScientificComputing.Tests
 {
     using Sol = VecSolution<BoolVector, bool>;
+
+    /// <summary>
+    /// Keeps every mutant that Mutate hands back.
+    /// </summary>
+    class GAMutants : MZO_GA<WarehouseRoutingProblem, Sol>
+    {
+        public List<Sol> Mutants = new List<Sol>();
+        public override Sol Mutate(Sol sol, int index)
+        {
+            var m = base.Mutate(sol, index);
+            Mutants.Add(m);
+            return m;
+        }
+    }
 
     public class WarehouseRoutingTests
     {
@@ -104,6 +119,87 @@ namespace ScientificComputing.Tests
             var route = new TSAlg(rp, p.Shelve_cols, p.Shelve_rows, new LocationD(0, 0)).Solve();
             Assert.Equal(Enumerable.Range(0, 8), route.Path.OrderBy(i => i));
             Assert.Equal(rp.Evaluate(new PermVector(route.Path)), route.Cost);
+        }
+    
+
+        /// <summary>
+        /// A 5 by 5 warehouse, one cell a step (v = 1), each AGV with one shelf stop.
+        /// </summary>
+        static WarehouseRoutingProblem Grid(LocationD[] starts, int[] demands, LocationD[] shelves)
+        {
+            return new WarehouseRoutingProblem(5, 5, 50, 1, 1, starts.Length, starts, demands, shelves);
+        }
+
+        [Fact]
+        public void CollisionWithNoDetourWaitsWhileTheOtherAgvStays()
+        {
+            // Both reach shelf (5,5) at time 5, one from the left and one from the right, work 1
+            // and head home to (6,6) side by side. No cell before the shelf gives a detour, so the
+            // AGVs wait in turn: 2 (the other's work and a step), 2, then 1 at home.
+            var p = Grid(new[] { new LocationD(0, 5), new LocationD(10, 5) }, new[] { 1, 1 }, new[] { new LocationD(5, 5), new LocationD(5, 5) });
+            var detail = p.createDetail(new[] { new[] { 0 }, new[] { 1 } });
+            Assert.All(Enumerable.Range(0, 2), a => Assert.Equal(detail.Item1[a].Length, detail.Item2[a].Length));
+            Assert.Equal(new[] { 10.0, 11.0 }, p.AvoidC(new[] { new[] { 0 }, new[] { 1 } }).Item2);
+        }
+
+        [Fact]
+        public void CollisionIsAvoidedByTheFirstFreeDetour()
+        {
+            // AGV 0 reaches shelf (5,5) along row 5 and AGV 1 from (2,2) at the same time 6. AGV 2
+            // works at (4,3) from time 3, which blocks the detour from (4,2), so AGV 1 turns up
+            // at (3,2) instead and keeps its finishing time.
+            var p = Grid(new[] { new LocationD(-1, 5), new LocationD(2, 2), new LocationD(4, 6) }, new[] { 1, 2, 3 },
+                new[] { new LocationD(5, 5), new LocationD(5, 5), new LocationD(4, 3) });
+            var result = p.AvoidC(new[] { new[] { 0 }, new[] { 1 }, new[] { 2 } });
+            var detour = new[] { (2, 2), (3, 3), (3, 4), (3, 5), (4, 5), (5, 5), (5, 5), (5, 5) };
+            Assert.Equal(detour, result.Item1[1].Take(8).Select(l => ((int)l.X, (int)l.Y)));
+            Assert.Equal(new[] { 9.0, 10.0, 11.0 }, result.Item2);
+        }
+
+        [Fact]
+        public void MutationMovesOneMarkPerColumn()
+        {
+            var p = TestProblems.P01;
+            var alg = new MZO_GA<WarehouseRoutingProblem, Sol> { Problem = p };
+            var factory = new MBoolVectorSolutionFactory<WarehouseRoutingProblem, Sol>(p);
+            for (int t = 0; t < 20; t++)
+            {
+                var sol = factory.CreateRandom();
+                var mutant = MZO_GA<WarehouseRoutingProblem, Sol>.MutationFunc(alg, sol, 0);
+                Assert.NotSame(sol, mutant);
+                Assert.InRange(mutant.Fit, double.Epsilon, double.MaxValue);
+                Assert.All(Enumerable.Range(0, p.Col), c => Assert.Single(Enumerable.Range(0, p.Row), r => mutant.Content[r * p.Col + c]));
+            }
+        }
+
+        [Fact]
+        public void GAKeepsItsMutantsWithAnOddPopulation()
+        {
+            var p = TestProblems.P01;
+            var alg = new GAMutants { Problem = p, Factory = new MBoolVectorSolutionFactory<WarehouseRoutingProblem, Sol>(p) };
+            LibraryTests.AssertEvolveKeepsMutants(alg, alg.Mutants);
+        }
+
+        [Fact]
+        public void PSOMovesEveryRowByItsBests()
+        {
+            var p = TestProblems.P01;
+            var alg = new MZO_PSOAlg<WarehouseRoutingProblem, Sol> { Problem = p, Factory = new MBoolVectorSolutionFactory<WarehouseRoutingProblem, Sol>(p) };
+            alg.SetParameters();
+            alg.InitPop();
+            int i = alg.IndBest == 0 ? 1 : 0;
+            alg.AdjustV(alg.Pop[i], i);
+            // Row 1 of P01 is the second AGV: its entries differ from the best wherever row 0 does.
+            Assert.Contains(Enumerable.Range(p.Col, p.Col), j => alg.Velocities[i][j] != 0);
+        }
+
+        [Fact]
+        public void SeedGivesTheSameStart()
+        {
+            var p = TestProblems.P01;
+            var first = new MZO_BBOAlg<WarehouseRoutingProblem, Sol>(p, 5).Factory.CreateRandom();
+            var second = new MZO_BBOAlg<WarehouseRoutingProblem, Sol>(p, 5).Factory.CreateRandom();
+            Assert.Equal(first.Content, second.Content);
         }
     }
 }

@@ -203,7 +203,7 @@ namespace WarehouseRouting
                 int collisionNode = endTime[backAgv][collisionPointIndex];//发生冲突的节点
                 // The detour search never walks back past the previous shelf stop, or past the
                 // path start when there is none.
-                int backNode = searchAgvapp <= 0 ? 0 : endTime[backAgv][searchAgvapp];
+                int backNode = searchAgvapp < 0 ? 0 : endTime[backAgv][searchAgvapp];
 
                 int collisionSequence = sequenceApp[i][backAgv == agv1 ? 0 : 1];
                 int backNodeSequence = collisionSequence;
@@ -212,11 +212,13 @@ namespace WarehouseRouting
                 List<double> addTweek = new List<double>();
                 // This loop steps backwards from the collision point, looking for an earlier cell
                 // from which a detour can reach the collision node. The detour moves +Y first,
-                // then +X, at 0.5 time per cell.
+                // then +X, at 1/v time per cell.
                 while (backNodeSequence > backNode)
                 {
                     bool avoid = true;
                     backNodeSequence--;
+                    addDweek.Clear();
+                    addTweek.Clear();
                     // A cell in the same column as the collision node is not tried as a detour
                     // start.
                     if (dPath[backAgv][backNodeSequence].X == dPath[backAgv][collisionNode].X)
@@ -229,14 +231,14 @@ namespace WarehouseRouting
                     while (auxiliaryY < dPath[backAgv][collisionNode].Y)
                     {
                         auxiliaryY += 1;
-                        auxiliaryTime += 0.5;
+                        auxiliaryTime += 1.0 / v;
                         addDweek.Add(new LocationD(auxiliaryX, auxiliaryY));
                         addTweek.Add(auxiliaryTime);
                     }
                     while (auxiliaryX < dPath[backAgv][collisionNode].X)
                     {
                         auxiliaryX += 1;
-                        auxiliaryTime += 0.5;
+                        auxiliaryTime += 1.0 / v;
                         addDweek.Add(new LocationD(auxiliaryX, auxiliaryY));
                         addTweek.Add(auxiliaryTime);
                     }
@@ -259,7 +261,8 @@ namespace WarehouseRouting
                         }
                         if(!avoid) break;
                     }
-                    if (avoid)
+                    // A candidate that yields no detour cell is not a detour.
+                    if (avoid && addDweek.Count > 0)
                     {
                         // An accepted detour overwrites the existing path entries from
                         // backNodeSequence onward, so the path length does not change.
@@ -279,13 +282,16 @@ namespace WarehouseRouting
                     int wait, other;
                     if (dTime[agv1].Last() < dTime[agv2].Last()) { wait = agv1; other = agv2; }
                     else { wait = agv2; other = agv1; }
+                    int o = sequenceApp[i][other == agv1 ? 0 : 1];//另一辆AGV在冲突点的序列
                     for (int j = sequenceApp[i][wait == agv1 ? 0 : 1]; j < dPath[wait].Length; j++)
                     { //推迟等待的AGV的后续时间
+                        // One step when the other AGV has moved off the point; else as long as it
+                        // still stays there, plus one step.
                         if (collision[i].X != dPath[other][sequenceApp[i][other == agv1 ? 0 : 1]].X &&
                             collision[i].Y != dPath[other][sequenceApp[i][other == agv1 ? 0 : 1]].Y)
-                            dTime[wait][j] += 0.5;
+                            dTime[wait][j] += 1.0 / v;
                         else
-                            dTime[wait][j] += dTime[other][sequenceApp[i][other == agv1 ? 0 : 1]];
+                            dTime[wait][j] += (o + 1 < dTime[other].Length ? dTime[other][o + 1] - dTime[other][o] : 0) + 1.0 / v;
                     }
                 }
             }
@@ -350,9 +356,12 @@ namespace WarehouseRouting
                             gap++;
                         }
                         //从节点到该节点完成任务的时间
+                        // The AGV stays at the shelf while it works, so the entry repeats its cell.
+                        dweek.Add(dweek.Last());
                         tweek.Add(tweek.Last() + demands[node] * this.alpha);
-                        // endTimeweek holds cumulative grid-step counts. Gaps of 3 and 4 give
-                        // [3,7].
+                        gap++;
+                        // endTimeweek holds the index of each stop's last entry, where its work
+                        // ends. Moves of 3 and 4 cells give [4,9].
                         if (j != 0)
                             endTimeweek.Add(endTimeweek.Last() + gap);
                         else

@@ -76,8 +76,9 @@ namespace WarehouseRouting
         void btnClear_Click(object sender, RoutedEventArgs e)
         {
             tbResult.Clear();
-            // Clearing also drops the results, not just the text; the chosen problem stays.
-            testData = null;
+            // Clearing also empties the results, not just the text; the chosen problem stays, and a
+            // test still queued adds to the emptied list.
+            testData?.Clear();
         }
 
         private void btnAlgSel_Click(object sender, RoutedEventArgs e)
@@ -113,12 +114,15 @@ namespace WarehouseRouting
                 MessageBox.Show("请选择至少一个算法");
                 return;
             }
-            // int.Parse throws on empty or non-numeric text; none of these inputs is validated
-            // first.
-            int runs = int.Parse(tbRuns.Text);
-            int upper = (rbMaxIters.IsChecked == true ? int.Parse(tbMaxIters.Text) : int.Parse(tbMaxNfes.Text));
+            // Empty or non-numeric text in a box that is read stops the run with a message.
             // Zero means no progress recording when the box is unchecked.
-            int interval = chkPorg.IsChecked == true ? int.Parse(tbIntvs.Text) : 0;
+            int runs, upper, interval = 0;
+            if (!int.TryParse(tbRuns.Text, out runs) || !int.TryParse(rbMaxIters.IsChecked == true ? tbMaxIters.Text : tbMaxNfes.Text, out upper)
+                || chkPorg.IsChecked == true && !int.TryParse(tbIntvs.Text, out interval))
+            {
+                MessageBox.Show("请输入整数");
+                return;
+            }
             // With a progress interval, upper/interval progress columns are produced per run; 670
             // is the limit checked here, e.g. 10000 iterations at interval 10 gives 1000 columns
             // and asks before continuing.
@@ -146,14 +150,12 @@ namespace WarehouseRouting
                     // The worker thread only queues the test onto the UI dispatcher, so every run
                     // executes on the UI thread and selected algorithms run one after another,
                     // blocking the window until each finishes.
-                    var ar = this.Dispatcher.BeginInvoke(new Action(() =>
+                    this.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         testData.Add(AlgTestData<WarehouseRoutingProblem, VecSolution<BoolVector, bool>, BoolVector, bool>.Get(alg, problem, factory, runs, upper, interval, rbMaxNfes.IsChecked == true));
+                        // Shown by the queued work itself, right after its own result is added.
+                        ar_Completed(this, EventArgs.Empty);
                     }));
-                    // Completed is attached after BeginInvoke returns; the handler reads the last
-                    // entry of testData, so it reports whichever result was added most recently
-                    // rather than the one for this algorithm.
-                    ar.Completed += new EventHandler(ar_Completed);
                 });
                 t.Start();
             }
