@@ -143,18 +143,25 @@ namespace OrderPathTest {
                 return;
             }
 
+            // Empty or non-numeric text in a box that is read stops the run with a message.
             //循环次数
-            int runs = int.Parse(this.tbRuns.Text);
+            int runs;
+            bool read = int.TryParse(this.tbRuns.Text, out runs);
             // Means iterations or evaluations depending on the radio button; the same flag is
             // passed to Get so the number is read the same way.
             int upper;
             if (rbMaxIters.IsChecked == true)   //最大迭代次数
-                upper = int.Parse(this.tbMaxIters.Text);
+                read &= int.TryParse(this.tbMaxIters.Text, out upper);
             else                              //最大评价次数
-                upper = int.Parse(this.tbMaxNfes.Text);
+                read &= int.TryParse(this.tbMaxNfes.Text, out upper);
 
             //采样间隔,如果<=0表示不采样
-            int interval = chkPorg.IsChecked == true ? int.Parse(this.tbIntvs.Text) : 0;  //单间隔x次计算
+            int interval = 0;  //单间隔x次计算
+            if (chkPorg.IsChecked == true) read &= int.TryParse(this.tbIntvs.Text, out interval);
+            if (!read) {
+                MessageBox.Show("请输入整数");
+                return;
+            }
             // Each sample adds a column to the detailed data, so upper 100000 with interval 100
             // gives 1000 columns and asks for confirmation.
             if (interval > 0 && upper / interval > 670) {
@@ -183,13 +190,13 @@ namespace OrderPathTest {
                 // The worker thread only queues the test onto the UI dispatcher; the test itself
                 // runs on the UI thread, one algorithm after another.
                 Thread thread = new Thread(() => {
-                    var ar = this.Dispatcher.BeginInvoke(new Action(() => {
+                    this.Dispatcher.BeginInvoke(new Action(() => {
                         //对当前算法进行测试
                         this.testData.Add(AlgTestData<OrderSelection, VecSolution<BoolVector, bool>, BoolVector, bool>.
                             Get(alg, this.problem, factory, runs, upper, interval,rbMaxNfes.IsChecked==true));
+                        //测试完后, 显示结果
+                        ar_Completed(this, EventArgs.Empty);
                     }));
-                    //测试完后, 显示结果
-                    ar.Completed += new EventHandler(ar_Completed);
                 });
 
                 // One thread per selected algorithm; results are added in the order the dispatcher
@@ -201,15 +208,15 @@ namespace OrderPathTest {
         //测试完毕后显示结果
         void ar_Completed(object sender, EventArgs e) {
             // Shows only the last entry, so it depends on each test adding exactly one item before
-            // its Completed event fires.
+            // it is called.
             tbResult.AppendText(testData[testData.Count - 1].ToString());
         }
 
         //清空当前结果
         void btnClear_Click(object sender, RoutedEventArgs e) {
             tbResult.Clear();
-            // After a clear, testData is null until the next run builds a new list.
-            this.testData = null;
+            // A clear empties testData; a test still queued adds to the emptied list.
+            this.testData?.Clear();
         }
 
         //导出结果

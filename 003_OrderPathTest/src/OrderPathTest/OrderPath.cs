@@ -416,9 +416,8 @@ namespace OrderPathTest {
         /// </summary>
         /// <returns></returns>
         public OrderPathSolution Clone() {
-            // Only Fit is copied; Win and Cost are left at zero.
             return new OrderPathSolution(path) {
-                Fit = this.fit
+                Fit = this.fit, Win = this.win, Cost = this.cost
             };
         }
 

@@ -338,9 +338,7 @@ namespace OrderPathTest
                                 }
                                 if (sorts.Count > 0)
                                 {
-                                    // A fresh Random per draw is seeded from the clock, so draws
-                                    // made close together repeat the same choice.
-                                    int a = sorts[new Random().Next(sorts.Count)];
+                                    int a = sorts[rand.Next(sorts.Count)];
                                     if (a == 1)
                                     {
                                         OrderPathSolution neighbor = bestOfNeighbor.Clone();
@@ -446,7 +444,7 @@ namespace OrderPathTest
                                 }
                                 sorts.Add(3);
 
-                                int a = sorts[new Random().Next(sorts.Count)];
+                                int a = sorts[rand.Next(sorts.Count)];
                                 if(a == 1)
                                 {
                                     OrderPathSolution neighbor = bestOfNeighbor.Clone();
