@@ -287,8 +287,7 @@ namespace WarehouseRouting
                     { //推迟等待的AGV的后续时间
                         // One step when the other AGV has moved off the point; else as long as it
                         // still stays there, plus one step.
-                        if (collision[i].X != dPath[other][sequenceApp[i][other == agv1 ? 0 : 1]].X &&
-                            collision[i].Y != dPath[other][sequenceApp[i][other == agv1 ? 0 : 1]].Y)
+                        if (collision[i].X != dPath[other][o].X && collision[i].Y != dPath[other][o].Y)
                             dTime[wait][j] += 1.0 / v;
                         else
                             dTime[wait][j] += (o + 1 < dTime[other].Length ? dTime[other][o + 1] - dTime[other][o] : 0) + 1.0 / v;

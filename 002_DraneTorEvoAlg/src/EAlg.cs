@@ -179,8 +179,8 @@ namespace DraneTor.EvoAlg
         }
 
         /// <summary>
-        /// Needs size ≥ 1. Starts with pop[0] as both best and worst, at index 0. A member that improves best
-        /// cannot also exceed worst, since best ≤ worst.
+        /// Needs size ≥ 1. Starts with pop[0] as both best and worst, at index 0. A member that
+        /// improves best cannot also exceed worst, since best ≤ worst.
         /// </summary>
         public virtual void InitPop()
         {
