@@ -80,8 +80,7 @@ namespace WarehouseRouting
 
             RectPathProblem rp = new RectPathProblem(this.locations, this.shelve_cols, this.shelve_rows, nodeIndex.ToArray());
             LocationD startLocation = this.pbs[agvIndex];
-            TSAlg TsRP;
-            TsRP = new TSAlg(rp, this.shelve_cols, this.shelve_rows, startLocation, iters: 100);
+            TSAlg TsRP = new TSAlg(rp, this.shelve_cols, this.shelve_rows, startLocation, iters: 100);
             // The tour cost from the solver is in grid distance; dividing by v turns it into time.
             double cost = TsRP.Solve().Cost / this.v;
             int[] path = TsRP.Solve().Path;
@@ -126,8 +125,8 @@ namespace WarehouseRouting
                     pweights[i] = 0;
                 }
             }
-            var mess = AvoidC(path);//调度方案
-            double[] WaitTime = mess.Item2;//每辆AGV的等待时间
+            var schedule = AvoidC(path);//调度方案
+            double[] WaitTime = schedule.Item2;//每辆AGV的等待时间
             for (int i = 0; i < this.robot_num; i++)
             {
                 // Item2 of AvoidC is the last entry of each AGV's time line, so it is the full
@@ -158,29 +157,29 @@ namespace WarehouseRouting
 
             List<LocationD> collision = new List<LocationD>();//在collision位置发生冲突
             List<List<int>> agvInCollision = new List<List<int>>();//在collision位置发生冲突的AGV
-            List<List<int>> sequenceApp = new List<List<int>>();//该AGV在其路径中发生冲突的序列位置
+            List<List<int>> sequenceInCollision = new List<List<int>>();//该AGV在其路径中发生冲突的序列位置
 
             var Collision = findCollision(dPath, dTime);
             collision = Collision.Item1;
             agvInCollision = Collision.Item2;
-            sequenceApp = Collision.Item3;
+            sequenceInCollision = Collision.Item3;
 
             for (int i = 0; i < collision.Count(); i++)
             {
                 // An earlier repair in this loop may already have rewritten this AGV's path. If
                 // the recorded point no longer matches, this collision entry is skipped.
-                if (dPath[agvInCollision[i][0]][sequenceApp[i][0]].X != collision[i].X ||
-                dPath[agvInCollision[i][0]][sequenceApp[i][0]].Y != collision[i].Y)
+                if (dPath[agvInCollision[i][0]][sequenceInCollision[i][0]].X != collision[i].X ||
+                dPath[agvInCollision[i][0]][sequenceInCollision[i][0]].Y != collision[i].Y)
                 {
                     continue;
                 }
                 int agv1 = agvInCollision[i][0], agv2 = agvInCollision[i][1],
-                    horcous1 = sequenceApp[i][0], horcous2 = sequenceApp[i][1];
+                    collisionSequence1 = sequenceInCollision[i][0], collisionSequence2 = sequenceInCollision[i][1];
                 // endTime holds cumulative grid-step indices of the shelf stops, and searchRange
                 // finds the stop just after the collision position. For example, with stops
                 // [3,7,12] and a collision at index 5, it returns 1, which is stop 7.
-                int searchAgv1 = searchRange(0, allPath[agv1].Length-1, endTime[agv1].ToArray(), horcous1);
-                int searchAgv2 = searchRange(0, allPath[agv2].Length-1, endTime[agv2].ToArray(), horcous2);
+                int searchAgv1 = searchRange(0, allPath[agv1].Length-1, endTime[agv1].ToArray(), collisionSequence1);
+                int searchAgv2 = searchRange(0, allPath[agv2].Length-1, endTime[agv2].ToArray(), collisionSequence2);
                 double agv1CollisionPointX = dPath[agv1][endTime[agv1][searchAgv1]].X,
                        agv1CollisionPointY = dPath[agv1][endTime[agv1][searchAgv1]].Y,
                        agv2CollisionPointX = dPath[agv2][endTime[agv2][searchAgv2]].X,
@@ -198,18 +197,18 @@ namespace WarehouseRouting
 
                 int holdAgv = backAgv == agv1 ? agv2 : agv1;//停泊的AGV
                 int collisionPointIndex = backAgv == agv1 ? searchAgv1 : searchAgv2;//需要掉头的AGV在冲突位置的序列
-                int searchAgvapp = backAgv == agv1 ? searchAgv1 - 1 : searchAgv2 - 1;
+                int previousPointIndex = backAgv == agv1 ? searchAgv1 - 1 : searchAgv2 - 1;
 
                 int collisionNode = endTime[backAgv][collisionPointIndex];//发生冲突的节点
                 // The detour search never walks back past the previous shelf stop, or past the
                 // path start when there is none.
-                int backNode = searchAgvapp < 0 ? 0 : endTime[backAgv][searchAgvapp];
+                int backNode = previousPointIndex < 0 ? 0 : endTime[backAgv][previousPointIndex];
 
-                int collisionSequence = sequenceApp[i][backAgv == agv1 ? 0 : 1];
+                int collisionSequence = sequenceInCollision[i][backAgv == agv1 ? 0 : 1];
                 int backNodeSequence = collisionSequence;
 
-                List<LocationD> addDweek = new List<LocationD>();
-                List<double> addTweek = new List<double>();
+                List<LocationD> detourPath = new List<LocationD>();
+                List<double> detourTime = new List<double>();
                 // This loop steps backwards from the collision point, looking for an earlier cell
                 // from which a detour can reach the collision node. The detour moves +Y first,
                 // then +X, at 1/v time per cell.
@@ -217,8 +216,8 @@ namespace WarehouseRouting
                 {
                     bool avoid = true;
                     backNodeSequence--;
-                    addDweek.Clear();
-                    addTweek.Clear();
+                    detourPath.Clear();
+                    detourTime.Clear();
                     // A cell in the same column as the collision node is not tried as a detour
                     // start.
                     if (dPath[backAgv][backNodeSequence].X == dPath[backAgv][collisionNode].X)
@@ -232,29 +231,29 @@ namespace WarehouseRouting
                     {
                         auxiliaryY += 1;
                         auxiliaryTime += 1.0 / v;
-                        addDweek.Add(new LocationD(auxiliaryX, auxiliaryY));
-                        addTweek.Add(auxiliaryTime);
+                        detourPath.Add(new LocationD(auxiliaryX, auxiliaryY));
+                        detourTime.Add(auxiliaryTime);
                     }
                     while (auxiliaryX < dPath[backAgv][collisionNode].X)
                     {
                         auxiliaryX += 1;
                         auxiliaryTime += 1.0 / v;
-                        addDweek.Add(new LocationD(auxiliaryX, auxiliaryY));
-                        addTweek.Add(auxiliaryTime);
+                        detourPath.Add(new LocationD(auxiliaryX, auxiliaryY));
+                        detourTime.Add(auxiliaryTime);
                     }
                     // A detour is rejected if any AGV other than the colliding pair occupies one
                     // of its cells at the same time. The inner scan stops once that AGV's times
                     // pass the detour time.
-                    for (int j = 0; j < addDweek.Count(); j++)
+                    for (int j = 0; j < detourPath.Count(); j++)
                     {
                         for (int robot = 0; robot < robot_num; robot++)
                         {
                             if(robot!=backAgv && robot!=holdAgv && dPath[robot] != null && avoid){
                                 for (int node = 0; node < dPath[robot].Length; node++)
                                 {
-                                    if (dTime[robot][node] > addTweek[j])
+                                    if (dTime[robot][node] > detourTime[j])
                                         break;
-                                    if (dPath[robot][node].X == addDweek[j].X && dPath[robot][node].Y == addDweek[j].Y && dTime[robot][node]==addTweek[j])
+                                    if (dPath[robot][node].X == detourPath[j].X && dPath[robot][node].Y == detourPath[j].Y && dTime[robot][node]==detourTime[j])
                                         avoid=false;
                                 }
                             }
@@ -262,15 +261,15 @@ namespace WarehouseRouting
                         if(!avoid) break;
                     }
                     // A candidate that yields no detour cell is not a detour.
-                    if (avoid && addDweek.Count > 0)
+                    if (avoid && detourPath.Count > 0)
                     {
                         // An accepted detour overwrites the existing path entries from
                         // backNodeSequence onward, so the path length does not change.
-                        for (int j = 0; j < addDweek.Count(); j++) 
+                        for (int j = 0; j < detourPath.Count(); j++) 
                         {
-                            dPath[backAgv][backNodeSequence + j].X = addDweek[j].X;
-                            dPath[backAgv][backNodeSequence + j].Y = addDweek[j].Y;
-                            dTime[backAgv][backNodeSequence + j] = addTweek[j];
+                            dPath[backAgv][backNodeSequence + j].X = detourPath[j].X;
+                            dPath[backAgv][backNodeSequence + j].Y = detourPath[j].Y;
+                            dTime[backAgv][backNodeSequence + j] = detourTime[j];
                         }
                         break;
                     }
@@ -282,8 +281,8 @@ namespace WarehouseRouting
                     int wait, other;
                     if (dTime[agv1].Last() < dTime[agv2].Last()) { wait = agv1; other = agv2; }
                     else { wait = agv2; other = agv1; }
-                    int o = sequenceApp[i][other == agv1 ? 0 : 1];//另一辆AGV在冲突点的序列
-                    for (int j = sequenceApp[i][wait == agv1 ? 0 : 1]; j < dPath[wait].Length; j++)
+                    int o = sequenceInCollision[i][other == agv1 ? 0 : 1];//另一辆AGV在冲突点的序列
+                    for (int j = sequenceInCollision[i][wait == agv1 ? 0 : 1]; j < dPath[wait].Length; j++)
                     { //推迟等待的AGV的后续时间
                         // One step when the other AGV has moved off the point; else as long as it
                         // still stays there, plus one step.
@@ -318,70 +317,70 @@ namespace WarehouseRouting
             for (int i = 0; i < robot_num; i++)
                 if (allPath[i] != null)
                 {
-                    List<LocationD> dweek = new List<LocationD>();//从起点到终点的坐标
-                    List<double> tweek = new List<double>();//从起点到每个节点的时间。
-                    List<int> endTimeweek = new List<int>();//每条路线中的交接点
+                    List<LocationD> pathList = new List<LocationD>();//从起点到终点的坐标
+                    List<double> timeList = new List<double>();//从起点到每个节点的时间。
+                    List<int> endTimeList = new List<int>();//每条路线中的交接点
 
                     // Every path starts at the AGV's initial position with time 0.
-                    dweek.Add(new LocationD(pbs[i].X,pbs[i].Y));
-                    tweek.Add(0);
+                    pathList.Add(new LocationD(pbs[i].X,pbs[i].Y));
+                    timeList.Add(0);
                     for (int j = 0; j < allPath[i].Length; j++)
                     {
                         int gap = 0;//相邻节点之间的格子数
                         int node = allPath[i][j];//节点序号
-                        int xOriginal, yOriginal;//从前一个节点到该节点运行的趋势（x轴正负方向）
+                        int xDirection, yDirection;//从前一个节点到该节点运行的趋势（x轴正负方向）
                         // When the coordinates are equal the direction is -1, but the matching
                         // loop below does not run, so the value has no effect.
-                        if (locations[node].X > dweek.Last().X)
-                            xOriginal = 1;
+                        if (locations[node].X > pathList.Last().X)
+                            xDirection = 1;
                         else
-                            xOriginal = -1;
-                        if (locations[node].Y > dweek.Last().Y)
-                            yOriginal = 1;
+                            xDirection = -1;
+                        if (locations[node].Y > pathList.Last().Y)
+                            yDirection = 1;
                         else
-                            yOriginal = -1;
+                            yDirection = -1;
                         // Moves go along X first and then along Y, one grid cell per step, each
                         // step costing 1/v.
-                        while (dweek.Last().X != locations[node].X)
+                        while (pathList.Last().X != locations[node].X)
                         {
-                            dweek.Add(new LocationD(dweek.Last().X + xOriginal, dweek.Last().Y));
-                            tweek.Add(tweek.Last() + 1.0 / v);
+                            pathList.Add(new LocationD(pathList.Last().X + xDirection, pathList.Last().Y));
+                            timeList.Add(timeList.Last() + 1.0 / v);
                             gap++;
                         }
-                        while (dweek.Last().Y != locations[node].Y)
+                        while (pathList.Last().Y != locations[node].Y)
                         {
-                            dweek.Add(new LocationD(dweek.Last().X, dweek.Last().Y + yOriginal));
-                            tweek.Add(tweek.Last() + 1.0 / v);
+                            pathList.Add(new LocationD(pathList.Last().X, pathList.Last().Y + yDirection));
+                            timeList.Add(timeList.Last() + 1.0 / v);
                             gap++;
                         }
                         //从节点到该节点完成任务的时间
                         // The AGV stays at the shelf while it works, so the entry repeats its cell.
-                        dweek.Add(dweek.Last());
-                        tweek.Add(tweek.Last() + demands[node] * this.alpha);
+                        pathList.Add(pathList.Last());
+                        timeList.Add(timeList.Last() + demands[node] * this.alpha);
                         gap++;
-                        // endTimeweek holds the index of each stop's last entry, where its work
+                        // endTimeList holds the index of each stop's last entry, where its work
                         // ends. Moves of 3 and 4 cells give [4,9].
                         if (j != 0)
-                            endTimeweek.Add(endTimeweek.Last() + gap);
+                            endTimeList.Add(endTimeList.Last() + gap);
                         else
-                            endTimeweek.Add(gap);
+                            endTimeList.Add(gap);
                     }
 
                     //从节点回到合适的起点的时间
-                    while (dweek.Last().X != this.shelve_cols + 1)
+                    while (pathList.Last().X != this.shelve_cols + 1)
                     {
-                        dweek.Add(new LocationD(dweek.Last().X + 1, dweek.Last().Y));
-                        tweek.Add(tweek.Last() + 1.0 / v);
+                        pathList.Add(new LocationD(pathList.Last().X + 1, pathList.Last().Y));
+                        timeList.Add(timeList.Last() + 1.0 / v);
                     }
 
-                    while (dweek.Last().Y != this.shelve_rows + 1)
+                    while (pathList.Last().Y != this.shelve_rows + 1)
                     {
-                        dweek.Add(new LocationD(dweek.Last().X, dweek.Last().Y + 1));
-                        tweek.Add(tweek.Last() + 1.0 / v);
+                        pathList.Add(new LocationD(pathList.Last().X, pathList.Last().Y + 1));
+                        timeList.Add(timeList.Last() + 1.0 / v);
                     }
-                    dPath[i] = dweek.ToArray();
-                    dTime[i] = tweek.ToArray();
-                    endTime[i] = endTimeweek.ToArray();
+                    dPath[i] = pathList.ToArray();
+                    dTime[i] = timeList.ToArray();
+                    endTime[i] = endTimeList.ToArray();
                 }
             Tuple<LocationD[][], double[][], int[][]> t = new Tuple<LocationD[][], double[][], int[][]>(dPath, dTime, endTime);
             return t;
