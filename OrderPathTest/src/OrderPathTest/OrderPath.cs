@@ -332,17 +332,17 @@ namespace OrderPathTest {
             path[k] = temp1;
 
             //判断是否需要移动订单
-            bool switchoder = false;
+            bool ordersMoved = false;
             // After the swap, orders at path[i] whose delivery is the point now at k are added to
             // that point.
             foreach (Order order2 in path[i].Orders) {
                 if (order2.SendPoint.ID == path[k].ID) {
                     path[k].Orders.Add(order2);
-                    switchoder = true;
+                    ordersMoved = true;
                 }
             }
 
-            if (switchoder) {
+            if (ordersMoved) {
                 //交换后，原始位置k的订单全后置，循环删除原始位置k
                 List<int> indexs = new List<int>();
                 // Later copies of the same point drop the orders just moved; copies left empty are

@@ -10,7 +10,7 @@ namespace OrderPathTest
     /// Scores a 0/1 choice over the orders: bit i set means orders[i] is accepted, so the vector
     /// length must equal orders.Length.
     /// </summary>
-    public class OrderSelection : ZeroOneProgProblem<DraneTor.EvoAlg.VecSolution<DraneTor.EvoAlg.BoolVector,bool > >
+    public class OrderSelection : ZeroOneProgProblem<VecSolution<BoolVector, bool>>
     {
         protected double[,] matrix;
         protected Order[] orders;
@@ -93,26 +93,26 @@ namespace OrderPathTest
 
             POP.SendPoints = new List<Point>();
             POP.PickPoints = new List<Point>();
-            bool flag1 = true;            
+            bool isNew = true;            
             foreach (Order item in OSorders)
             {
-                flag1 = true;
+                isNew = true;
                 foreach (Point point in POP.SendPoints)
                 {
-                    if(point.ID == item.SendPoint.ID) { flag1 = false; }
+                    if(point.ID == item.SendPoint.ID) { isNew = false; }
                 }
-                if (flag1) POP.SendPoints.Add(item.SendPoint);
+                if (isNew) POP.SendPoints.Add(item.SendPoint);
             }
 
-            flag1 = true;
+            isNew = true;
             foreach (Order item in OSorders)
             {
-                flag1 = true;
+                isNew = true;
                 foreach (Point point in POP.PickPoints)
                 {
-                    if (point.ID == item.PickPoint.ID) { flag1 = false; }
+                    if (point.ID == item.PickPoint.ID) { isNew = false; }
                 }
-                if (flag1) POP.PickPoints.Add(item.PickPoint);
+                if (isNew) POP.PickPoints.Add(item.PickPoint);
             }
 
             // Rebuilds Orders on the pick and send lists after the loop above, so a pick point's

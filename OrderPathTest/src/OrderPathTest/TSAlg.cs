@@ -265,74 +265,74 @@ namespace OrderPathTest
         {
             Point[] q = problem.Clone(sol.Path);
             OrderPathSolution bestOfNeighbor = sol.Clone(q);
-            var valueTuple = problem.Evaluate(sol.Path);
-            var fit = valueTuple[0];
-            var win = valueTuple[1];
-            var cost = valueTuple[2];
+            var solScores = problem.Evaluate(sol.Path);
+            var fit = solScores[0];
+            var win = solScores[1];
+            var cost = solScores[2];
             double newfit = double.NegativeInfinity;
             double bestNeighborFit = double.NegativeInfinity;
             double bestNeighborWin = 0;
             double bestNeighborCost = 0;
             int point1 = 0;
             int point2 = 0;
-            int bestnb = 0;
-            List<int> nouseLi = new List<int>();
+            int bestSwapType = 0;
+            List<int> bestNeighborIds = new List<int>();
             for (int i = 0; i < NbSize; i++)
             {
                 //1.product neighbor  
                 if (bestOfNeighbor.Path.Length > 1)
                 {
-                    int firIndex;
-                    int sedIndex;
-                    int tt;
-                    List<int> newSearchListOut;
+                    int firstIndex;
+                    int secondIndex;
+                    int swapType;
+                    List<int> neighborIds;
                     while (true)
                     {
                         // Index 0 is the depot and is never moved.
-                        firIndex = rand.Next(1, bestOfNeighbor.Path.Length);
+                        firstIndex = rand.Next(1, bestOfNeighbor.Path.Length);
                       
-                        sedIndex = -1;
-                        tt = 0;
-                        newSearchListOut = new List<int>();
+                        secondIndex = -1;
+                        swapType = 0;
+                        neighborIds = new List<int>();
                         //swap
-                        if (problem.PickPoints.Contains(bestOfNeighbor.Path[firIndex]))
+                        if (problem.PickPoints.Contains(bestOfNeighbor.Path[firstIndex]))
                         {
-                            if (firIndex == 1) {
-                                // With firIndex 1 only a swap with the next pick point is tried;
+                            if (firstIndex == 1) {
+                                // With firstIndex 1 only a swap with the next pick point is tried;
                                 // otherwise a new index is drawn.
                                 if (!problem.PickPoints.Contains(bestOfNeighbor.Path[2])) { continue; }
                                 else
                                 {
                                     OrderPathSolution neighbor = bestOfNeighbor.Clone();
                                     
-                                    neighbor.SwapPickPoints(firIndex, firIndex + 1);
-                                    var itemtuple = problem.Evaluate(neighbor.Path);
-                                    newfit = itemtuple[0];
-                                    win = itemtuple[1];
-                                    cost = itemtuple[2];
-                                    newSearchListOut = PathToIndex(neighbor.Path);
-                                    sedIndex = firIndex + 1;
-                                    tt = 1;
+                                    neighbor.SwapPickPoints(firstIndex, firstIndex + 1);
+                                    var neighborScores = problem.Evaluate(neighbor.Path);
+                                    newfit = neighborScores[0];
+                                    win = neighborScores[1];
+                                    cost = neighborScores[2];
+                                    neighborIds = PathToIndex(neighbor.Path);
+                                    secondIndex = firstIndex + 1;
+                                    swapType = 1;
                                     break;
                                 } 
                             }
                             else
                             {
                                 List<int> sorts = new List<int>();
-                                if (problem.PickPoints.Contains(bestOfNeighbor.Path[firIndex-1]))
+                                if (problem.PickPoints.Contains(bestOfNeighbor.Path[firstIndex-1]))
                                 {                                    
                                     sorts.Add(1);
                                 }
-                                if (!problem.PickPoints.Contains(bestOfNeighbor.Path[firIndex- 1]))
+                                if (!problem.PickPoints.Contains(bestOfNeighbor.Path[firstIndex- 1]))
                                 {                                    
                                     sorts.Add(2);
                                 }
-                                if (firIndex != bestOfNeighbor.Path.Length-1 && problem.PickPoints.Contains(bestOfNeighbor.Path[firIndex + 1]))
+                                if (firstIndex != bestOfNeighbor.Path.Length-1 && problem.PickPoints.Contains(bestOfNeighbor.Path[firstIndex + 1]))
                                 {                                    
                                     sorts.Add(3);
                                 }
                                 
-                                if (firIndex != bestOfNeighbor.Path.Length - 1 && !problem.PickPoints.Contains(bestOfNeighbor.Path[firIndex + 1]))
+                                if (firstIndex != bestOfNeighbor.Path.Length - 1 && !problem.PickPoints.Contains(bestOfNeighbor.Path[firstIndex + 1]))
                                 {                                    
                                     sorts.Add(4);
                                 }
@@ -342,43 +342,43 @@ namespace OrderPathTest
                                     if (a == 1)
                                     {
                                         OrderPathSolution neighbor = bestOfNeighbor.Clone();
-                                        neighbor.SwapPickPoints(firIndex - 1, firIndex);
-                                        var itemtuple = problem.Evaluate(neighbor.Path);
-                                        newfit = itemtuple[0];
-                                        win = itemtuple[1];
-                                        cost = itemtuple[2];
-                                        newSearchListOut = PathToIndex(neighbor.Path);
-                                        sedIndex = firIndex;
-                                        firIndex--;
-                                        tt = 1;
+                                        neighbor.SwapPickPoints(firstIndex - 1, firstIndex);
+                                        var neighborScores = problem.Evaluate(neighbor.Path);
+                                        newfit = neighborScores[0];
+                                        win = neighborScores[1];
+                                        cost = neighborScores[2];
+                                        neighborIds = PathToIndex(neighbor.Path);
+                                        secondIndex = firstIndex;
+                                        firstIndex--;
+                                        swapType = 1;
                                         break;
                                     }
                                     if (a == 2)
                                     {
                                         q = problem.Clone(bestOfNeighbor.Path);
                                         OrderPathSolution neighbor = bestOfNeighbor.Clone(q);
-                                        neighbor.SwapSendPickPoints(firIndex - 1, firIndex);
-                                        var itemtuple = problem.Evaluate(neighbor.Path);
-                                        newfit = itemtuple[0];
-                                        win = itemtuple[1];
-                                        cost = itemtuple[2];
-                                        newSearchListOut = PathToIndex(neighbor.Path);
-                                        sedIndex = firIndex;
-                                        firIndex--;
-                                        tt = 2;
+                                        neighbor.SwapSendPickPoints(firstIndex - 1, firstIndex);
+                                        var neighborScores = problem.Evaluate(neighbor.Path);
+                                        newfit = neighborScores[0];
+                                        win = neighborScores[1];
+                                        cost = neighborScores[2];
+                                        neighborIds = PathToIndex(neighbor.Path);
+                                        secondIndex = firstIndex;
+                                        firstIndex--;
+                                        swapType = 2;
                                         break;
                                     }
                                     if (a == 3)
                                     {
                                         OrderPathSolution neighbor = bestOfNeighbor.Clone();
-                                        neighbor.SwapPickPoints(firIndex, firIndex + 1);
-                                        var itemtuple = problem.Evaluate(neighbor.Path);
-                                        newfit = itemtuple[0];
-                                        win = itemtuple[1];
-                                        cost = itemtuple[2];
-                                        newSearchListOut = PathToIndex(neighbor.Path);
-                                        sedIndex = firIndex + 1;
-                                        tt = 1;
+                                        neighbor.SwapPickPoints(firstIndex, firstIndex + 1);
+                                        var neighborScores = problem.Evaluate(neighbor.Path);
+                                        newfit = neighborScores[0];
+                                        win = neighborScores[1];
+                                        cost = neighborScores[2];
+                                        neighborIds = PathToIndex(neighbor.Path);
+                                        secondIndex = firstIndex + 1;
+                                        swapType = 1;
                                         break;
                                     }
                                     if (a == 4)
@@ -387,15 +387,15 @@ namespace OrderPathTest
                                         neighbor.Path = problem.Clone(bestOfNeighbor.Path);
                                         // SwapPickSendPoints can refuse a swap; the loop then
                                         // draws again.
-                                        if (neighbor.SwapPickSendPoints(firIndex, firIndex + 1))
+                                        if (neighbor.SwapPickSendPoints(firstIndex, firstIndex + 1))
                                         {
-                                            var itemtuple = problem.Evaluate(neighbor.Path);
-                                            newfit = itemtuple[0];
-                                            win = itemtuple[1];
-                                            cost = itemtuple[2];
-                                            newSearchListOut = PathToIndex(neighbor.Path);
-                                            sedIndex = firIndex + 1;
-                                            tt = 3;
+                                            var neighborScores = problem.Evaluate(neighbor.Path);
+                                            newfit = neighborScores[0];
+                                            win = neighborScores[1];
+                                            cost = neighborScores[2];
+                                            neighborIds = PathToIndex(neighbor.Path);
+                                            secondIndex = firstIndex + 1;
+                                            swapType = 3;
                                             break;
                                         }                                        
                                     }
@@ -408,37 +408,37 @@ namespace OrderPathTest
                         {
                             // The last point is a drop-off: swap it with another drop-off in the
                             // run of drop-offs after the nearest earlier pick point.
-                            if(firIndex == bestOfNeighbor.Path.Length - 1)
+                            if(firstIndex == bestOfNeighbor.Path.Length - 1)
                             {
                                 OrderPathSolution neighbor = bestOfNeighbor.Clone();
-                                int firistBeF = firIndex;
-                                for (int k = firIndex-1; k > 0; k--)
+                                int runStart = firstIndex;
+                                for (int k = firstIndex-1; k > 0; k--)
                                 {
-                                    if (problem.PickPoints.Contains(bestOfNeighbor.Path[k])) { firistBeF = k + 1; break; }
+                                    if (problem.PickPoints.Contains(bestOfNeighbor.Path[k])) { runStart = k + 1; break; }
                                 }
-                                if (firistBeF != firIndex)
+                                if (runStart != firstIndex)
                                 {
-                                    // rand.Next excludes the upper bound, so sedIndex never equals
-                                    // firIndex.
-                                    sedIndex = rand.Next(firistBeF, firIndex);
-                                    neighbor.SwapInterSendPoints(firIndex, sedIndex);
-                                    var itemtuple = problem.Evaluate(neighbor.Path);
-                                    newfit = itemtuple[0];
-                                    win = itemtuple[1];
-                                    cost = itemtuple[2];
-                                    newSearchListOut = PathToIndex(neighbor.Path);
-                                    tt = 1;
+                                    // rand.Next excludes the upper bound, so secondIndex never
+                                    // equals firstIndex.
+                                    secondIndex = rand.Next(runStart, firstIndex);
+                                    neighbor.SwapInterSendPoints(firstIndex, secondIndex);
+                                    var neighborScores = problem.Evaluate(neighbor.Path);
+                                    newfit = neighborScores[0];
+                                    win = neighborScores[1];
+                                    cost = neighborScores[2];
+                                    neighborIds = PathToIndex(neighbor.Path);
+                                    swapType = 1;
                                     break;
                                 }
                             }
                             else
                             {
                                 List<int> sorts = new List<int>();
-                                if (problem.PickPoints.Contains(bestOfNeighbor.Path[firIndex - 1]))
+                                if (problem.PickPoints.Contains(bestOfNeighbor.Path[firstIndex - 1]))
                                 {
                                     sorts.Add(1);
                                 }                               
-                                if (problem.PickPoints.Contains(bestOfNeighbor.Path[firIndex + 1]))
+                                if (problem.PickPoints.Contains(bestOfNeighbor.Path[firstIndex + 1]))
                                 {
                                     sorts.Add(2);
                                 }
@@ -449,16 +449,16 @@ namespace OrderPathTest
                                 {
                                     OrderPathSolution neighbor = bestOfNeighbor.Clone();
                                     neighbor.Path = problem.Clone(bestOfNeighbor.Path);
-                                    if(neighbor.SwapPickSendPoints(firIndex - 1, firIndex))
+                                    if(neighbor.SwapPickSendPoints(firstIndex - 1, firstIndex))
                                     {
-                                        var itemtuple = problem.Evaluate(neighbor.Path);
-                                        newfit = itemtuple[0];
-                                        win = itemtuple[1];
-                                        cost = itemtuple[2];
-                                        newSearchListOut = PathToIndex(neighbor.Path);
-                                        sedIndex = firIndex;
-                                        firIndex--;
-                                        tt = 3;
+                                        var neighborScores = problem.Evaluate(neighbor.Path);
+                                        newfit = neighborScores[0];
+                                        win = neighborScores[1];
+                                        cost = neighborScores[2];
+                                        neighborIds = PathToIndex(neighbor.Path);
+                                        secondIndex = firstIndex;
+                                        firstIndex--;
+                                        swapType = 3;
                                         break;
                                     }
                                 }
@@ -466,95 +466,95 @@ namespace OrderPathTest
                                 {
                                     OrderPathSolution neighbor = bestOfNeighbor.Clone();
                                     neighbor.Path = problem.Clone(bestOfNeighbor.Path);
-                                    neighbor.SwapSendPickPoints(firIndex, firIndex + 1);
-                                    var itemtuple = problem.Evaluate(neighbor.Path);
-                                    newfit = itemtuple[0];
-                                    win = itemtuple[1];
-                                    cost = itemtuple[2];
-                                    newSearchListOut = PathToIndex(neighbor.Path);
-                                    sedIndex = firIndex + 1;
-                                    tt = 2;
+                                    neighbor.SwapSendPickPoints(firstIndex, firstIndex + 1);
+                                    var neighborScores = problem.Evaluate(neighbor.Path);
+                                    newfit = neighborScores[0];
+                                    win = neighborScores[1];
+                                    cost = neighborScores[2];
+                                    neighborIds = PathToIndex(neighbor.Path);
+                                    secondIndex = firstIndex + 1;
+                                    swapType = 2;
                                     break;
                                 }
                                 if(a == 3)
                                 {
                                     OrderPathSolution neighbor = bestOfNeighbor.Clone();
-                                    int firistBeF = firIndex;
-                                    int firistAF = firIndex;
-                                    for (int k = firIndex-1; k > 0; k--)
+                                    int runStart = firstIndex;
+                                    int runEnd = firstIndex;
+                                    for (int k = firstIndex-1; k > 0; k--)
                                     {
-                                        if (problem.PickPoints.Contains(bestOfNeighbor.Path[k])) { firistBeF = k + 1; break; }
+                                        if (problem.PickPoints.Contains(bestOfNeighbor.Path[k])) { runStart = k + 1; break; }
                                     }                                    
-                                    for (int k = firIndex + 1;k<bestOfNeighbor.Path.Length; k++)
+                                    for (int k = firstIndex + 1;k<bestOfNeighbor.Path.Length; k++)
                                     {
-                                        // Extends the run of drop-offs past firIndex up to the
+                                        // Extends the run of drop-offs past firstIndex up to the
                                         // next pick point.
-                                        if (!problem.PickPoints.Contains(bestOfNeighbor.Path[k])) firistAF = k;
+                                        if (!problem.PickPoints.Contains(bestOfNeighbor.Path[k])) runEnd = k;
                                         else break;
                                     }
-                                    if(firistBeF < firistAF)
+                                    if(runStart < runEnd)
                                     {
-                                        // firistBeF < firistAF means the run holds at least two
+                                        // runStart < runEnd means the run holds at least two
                                         // points, so this loop ends.
                                         do
                                         {
-                                            sedIndex = rand.Next(firistBeF, firistAF + 1);
-                                        } while (sedIndex == firIndex);
-                                        neighbor.SwapInterSendPoints(firIndex, sedIndex);
-                                        var itemtuple = problem.Evaluate(neighbor.Path);
-                                        newfit = itemtuple[0];
-                                        win = itemtuple[1];
-                                        cost = itemtuple[2];
-                                        newSearchListOut = PathToIndex(neighbor.Path);
-                                        tt = 1;
+                                            secondIndex = rand.Next(runStart, runEnd + 1);
+                                        } while (secondIndex == firstIndex);
+                                        neighbor.SwapInterSendPoints(firstIndex, secondIndex);
+                                        var neighborScores = problem.Evaluate(neighbor.Path);
+                                        newfit = neighborScores[0];
+                                        win = neighborScores[1];
+                                        cost = neighborScores[2];
+                                        neighborIds = PathToIndex(neighbor.Path);
+                                        swapType = 1;
                                         break;
                                     }
                                 }
                             }
                         }
                     }                    
-                    // Every neighbour is scored again by problem.Evaluate, so tt records the swap
-                    // type needed to reapply the move to sol.
+                    // Every neighbour is scored again by problem.Evaluate, so swapType records the
+                    // swap type needed to reapply the move to sol.
                     if (newfit > bestNeighborFit)
                     {
                         bestNeighborFit = newfit;
                         bestNeighborWin = win;
                         bestNeighborCost = cost;
-                        point1 = firIndex;
-                        point2 = sedIndex;
-                        bestnb = tt;
-                        nouseLi = newSearchListOut;
+                        point1 = firstIndex;
+                        point2 = secondIndex;
+                        bestSwapType = swapType;
+                        bestNeighborIds = neighborIds;
                     }
                 }                                           
             }
             //之前是否有到過這個狀態
-            bool flag = false;
+            bool isTabu = false;
             
             
             foreach (List<int> item in tabu)
             {
-                if (IsEqual(nouseLi, item))
+                if (IsEqual(bestNeighborIds, item))
                 {
-                    flag = true;
+                    isTabu = true;
                     break;
                 }
             } 
             // A tabu path is still taken when it is at least as good as the current route
             // (aspiration); a non-tabu path is taken even when it is worse.
-            if (bestNeighborFit >= fit || flag == false)
+            if (bestNeighborFit >= fit || isTabu == false)
             {
                 // Swap types 1, 2 and 3 match the SwapPickPoints/SwapInterSendPoints,
                 // SwapSendPickPoints and SwapPickSendPoints moves recorded above.
-                if (bestnb == 1)
+                if (bestSwapType == 1)
                    sol.Swap(point1, point2);
-                else if (bestnb == 2)
+                else if (bestSwapType == 2)
                     sol.SwapSendPickPoints(point1, point2);
-                else if(bestnb == 3)
+                else if(bestSwapType == 3)
                     sol.SwapPickSendPoints(point1, point2);
                 sol.Fit = bestNeighborFit;
                 sol.Win = bestNeighborWin;
                 sol.Cost = bestNeighborCost;                
-                tabu.Add(nouseLi);             
+                tabu.Add(bestNeighborIds);             
                 // First in, first out: the oldest path is dropped once TabuLen is exceeded.
                 if (tabu.Count > TabuLen) tabu.RemoveAt(0);                
                 // The test is >=, so a later route with equal fitness replaces the best.
