@@ -29,8 +29,8 @@ namespace WarehouseRouting
 
             rbMaxIters.Checked += new RoutedEventHandler(rbMaxIters_Checked);
             rbMaxIters.Unchecked += new RoutedEventHandler(rbMaxIters_Unchecked);
-            chkPorg.Checked += new RoutedEventHandler(chkPorg_Checked);
-            chkPorg.Unchecked += new RoutedEventHandler(chkPorg_Unchecked);
+            chkProg.Checked += new RoutedEventHandler(chkProg_Checked);
+            chkProg.Unchecked += new RoutedEventHandler(chkProg_Unchecked);
             btnRun.Click += new RoutedEventHandler(btnRun_Click);
             btnClear.Click += new RoutedEventHandler(btnClear_Click);
 
@@ -97,12 +97,12 @@ namespace WarehouseRouting
             tbMaxNfes.IsEnabled = true;
         }
 
-        private void chkPorg_Checked(object sender, RoutedEventArgs e)
+        private void chkProg_Checked(object sender, RoutedEventArgs e)
         {
             tbIntvs.IsEnabled = true;
         }
 
-        private void chkPorg_Unchecked(object sender, RoutedEventArgs e)
+        private void chkProg_Unchecked(object sender, RoutedEventArgs e)
         {
             tbIntvs.IsEnabled = false;
         }
@@ -118,7 +118,7 @@ namespace WarehouseRouting
             // Zero means no progress recording when the box is unchecked.
             int runs, upper, interval = 0;
             if (!int.TryParse(tbRuns.Text, out runs) || !int.TryParse(rbMaxIters.IsChecked == true ? tbMaxIters.Text : tbMaxNfes.Text, out upper)
-                || chkPorg.IsChecked == true && !int.TryParse(tbIntvs.Text, out interval))
+                || chkProg.IsChecked == true && !int.TryParse(tbIntvs.Text, out interval))
             {
                 MessageBox.Show("请输入整数");
                 return;

@@ -65,8 +65,8 @@ namespace OrderPathTest {
             this.Loaded += new RoutedEventHandler(Window_Loaded);
             rbMaxIters.Checked += new RoutedEventHandler(rbMaxIters_Checked);
             rbMaxIters.Unchecked += new RoutedEventHandler(rbMaxIters_Unchecked);
-            chkPorg.Checked += new RoutedEventHandler(chkPorg_Checked);
-            chkPorg.Unchecked += new RoutedEventHandler(chkPorg_Unchecked);
+            chkProg.Checked += new RoutedEventHandler(chkProg_Checked);
+            chkProg.Unchecked += new RoutedEventHandler(chkProg_Unchecked);
             btnRun.Click += new RoutedEventHandler(btnRun_Click);
             btnClear.Click += new RoutedEventHandler(btnClear_Click);
         }
@@ -126,11 +126,11 @@ namespace OrderPathTest {
         }
 
         //设置“每隔多少计算性能”
-        void chkPorg_Checked(object sender, RoutedEventArgs e) {
+        void chkProg_Checked(object sender, RoutedEventArgs e) {
             this.tbIntvs.IsEnabled = true;
         }
 
-        void chkPorg_Unchecked(object sender, RoutedEventArgs e) {
+        void chkProg_Unchecked(object sender, RoutedEventArgs e) {
             this.tbIntvs.IsEnabled = false;
         }
 
@@ -157,7 +157,7 @@ namespace OrderPathTest {
 
             //采样间隔,如果<=0表示不采样
             int interval = 0;  //单间隔x次计算
-            if (chkPorg.IsChecked == true) read &= int.TryParse(this.tbIntvs.Text, out interval);
+            if (chkProg.IsChecked == true) read &= int.TryParse(this.tbIntvs.Text, out interval);
             if (!read) {
                 MessageBox.Show("请输入整数");
                 return;
