@@ -14,15 +14,11 @@ namespace DraneTor.EvoAlg {
 		public override double NextDouble() {
       if (phase == 0) {
         double x1, x2, w, y1;
-        bool flag;
         do {
-          double n = base.NextDouble();
-          double p = base.NextDouble();
-          x1 = 2.0 * n - 1.0; // from -1 to 1
-          x2 = 2.0 * p - 1.0;
+          x1 = 2.0 * base.NextDouble() - 1.0; // from -1 to 1
+          x2 = 2.0 * base.NextDouble() - 1.0;
           w = x1 * x1 + x2 * x2;
-          flag = w >= 1 || w == 0.0;
-        } while (flag);
+        } while (w >= 1 || w == 0.0);
         y1 = Math.Sqrt(-2 * Math.Log(w) / w);
         phase = 1;
         x = x1 * y1;

@@ -22,7 +22,7 @@ namespace DraneTor.EvoAlg.IntDivision
         {
             this.total = total;
             this.dimension = n;
-            this.avg = (double)total / (double)n;
+            this.avg = (double)total / n;
         }
 
         public abstract double Evaluate(IntVector vector);

@@ -48,7 +48,7 @@ namespace DraneTor.EvoAlg.IntDivision
                 }
                 else
                 {
-                    int avg = (int)Math.Round((double)sum / (double)K);
+                    int avg = (int)Math.Round((double)sum / K);
                     double a = Rand.NextDouble();
                     double Increament = 0.5;
                     double dec = 0.25;

@@ -38,11 +38,11 @@ namespace DraneTor.EvoAlg.IntProg
         /// Difference and step are plain integer arithmetic. The moved position is rounded to the
         /// nearest integer.
         /// </summary>
-        public override double Difference(int pos1, int pos2) { return Convert.ToDouble(pos1 - pos2); }
+        public override double Difference(int pos1, int pos2) { return pos1 - pos2; }
 
         public override int Increase(int pos, double v)
         {
-            return (int)Math.Round((Convert.ToDouble(pos) + v));
+            return (int)Math.Round(pos + v);
         }
 
         public override void Repair(S sol, int index, int d, int oldv)

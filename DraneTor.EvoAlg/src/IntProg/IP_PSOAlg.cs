@@ -33,13 +33,13 @@ namespace DraneTor.EvoAlg.IntProg
         }
         public override double Difference(int pos1, int pos2)
         {
-            return Convert.ToDouble(pos1 - pos2);
+            return pos1 - pos2;
 
         }
 
         public override int Increase(int pos, double v)
         {
-            return (int)Math.Round(Convert.ToDouble(pos) + v);
+            return (int)Math.Round(pos + v);
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace DraneTor.EvoAlg.MZOProg
             var sol = new S();
             // An all-false grid of Problem.Dimension cells, made through the conversion from
             // bool[].
-            sol.Content = (BoolVector)new bool[Problem.Dimension];
+            sol.Content = new bool[Problem.Dimension];
             return sol;
         }
         public override S CreateRandom()

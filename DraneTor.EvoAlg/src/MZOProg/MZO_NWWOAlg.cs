@@ -157,8 +157,8 @@ namespace DraneTor.EvoAlg.MZOProg
             // The population shrinks linearly from size to SizeMin, measured against evaluations
             // when nfes is set and against iterations otherwise.
             int newSize = (int)Math.Round(
-                (double)size - (nfes > 0 ? (size - SizeMin) * (double)nfe / (double)nfes :
-                (size - SizeMin) * (double)iter / (double)iters));
+                size - (nfes > 0 ? (size - SizeMin) * (double)nfe / nfes :
+                (size - SizeMin) * (double)iter / iters));
             if (newSize < SizeMin) newSize = SizeMin;
             if (pop.Length > newSize) ReduceSize();
         }

@@ -147,8 +147,8 @@ namespace DraneTor.EvoAlg.MZOProg
             }
             Console.WriteLine("\n best picking time =" + best.Fit);
             iter++;
-            int newSize = (int)Math.Round(size - (nfes > 0 ? (size - SizeMin) * (double)nfe / (double)nfes :
-                (size - SizeMin) * (double)iter / (double)iters));
+            int newSize = (int)Math.Round(size - (nfes > 0 ? (size - SizeMin) * (double)nfe / nfes :
+                (size - SizeMin) * (double)iter / iters));
             if (newSize < SizeMin) newSize = SizeMin;
             if (pop.Length > newSize) ReduceSize();
         }

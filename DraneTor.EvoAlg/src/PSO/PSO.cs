@@ -44,9 +44,9 @@ namespace DraneTor.EvoAlg.PSO
         public override void Calculate()
         {
             if (nfes > 0)
-                wInertia = WMax - (WMax - WMin) * ((double)nfe / (double)nfes);
+                wInertia = WMax - (WMax - WMin) * ((double)nfe / nfes);
             else if (iters > 0)
-                wInertia = WMax - (WMax - WMin) * ((double)iter / (double)iters);
+                wInertia = WMax - (WMax - WMin) * ((double)iter / iters);
         }
         public abstract double Difference(e pos1, e pos2);
         public virtual void AdjustVelocity(S sol, int index)

@@ -30,7 +30,7 @@ namespace DraneTor.EvoAlg.WWO
         {
             Name = "WWO";
             // Clock-seeded, so runs built with this constructor are not repeatable.
-            gRand = new GaussRandom((int)(DateTime.Now.Ticks));
+            gRand = new GaussRandom((int)DateTime.Now.Ticks);
         }
         public WWOAlg(P problem, int seed = 0) : base(problem, seed)
         {
@@ -38,7 +38,7 @@ namespace DraneTor.EvoAlg.WWO
             // A seed of zero means seed from the clock; any other value gives a repeatable
             // Gaussian stream.
             if (seed == 0)
-                gRand = new GaussRandom((int)(DateTime.Now.Ticks));
+                gRand = new GaussRandom((int)DateTime.Now.Ticks);
             else
                 gRand = new GaussRandom(seed);
         }
@@ -84,7 +84,7 @@ namespace DraneTor.EvoAlg.WWO
         public virtual S Propagate(S sol, int index)
         {
             // Propagation works on a copy, so pop[i] keeps its content if the move is rejected.
-            S ssol = new S() { Content = (R)sol.Content.Clone() };
+            S ssol = new S() { Content = sol.Content.Clone() };
             for (int i = 0; i < Problem.Dimension; i++)
                 MoveP(ssol, index, i);
             Evaluate(ssol);
@@ -208,10 +208,10 @@ namespace DraneTor.EvoAlg.WWO
             // Linear schedule driven by evaluations when nfes is set, otherwise by iterations.
             // With size 50, SizeMin 3 and half the budget used, the target is round(50 - 23.5) =
             // 26.
-            int tmpSize = (int)Math.Round((double)(size) -
+            int tmpSize = (int)Math.Round(size -
                     ((nfes > 0) ?
-                    (double)(size - SizeMin) * (double)nfe / (double)nfes :
-                    (double)(size - SizeMin) * (double)iter / (double)iters));
+                    (double)(size - SizeMin) * nfe / nfes :
+                    (double)(size - SizeMin) * iter / iters));
             if (tmpSize < SizeMin) tmpSize = SizeMin;
             // At most one member is removed per iteration, even when the target falls by more.
             if (pop.Length > tmpSize)
@@ -254,7 +254,7 @@ namespace DraneTor.EvoAlg.WWO
         {
             // Fit is copied, so an unmoved copy keeps the parent's fitness and the strict
             // comparison in Evolve rejects it.
-            S ssol = new S() { Content = (R)sol.Content.Clone(), Fit = sol.Fit };
+            S ssol = new S() { Content = sol.Content.Clone(), Fit = sol.Fit };
             bool moved = false;
             double delta = 0d;
             for (int i = 0; i < Problem.Dimension; i++)
@@ -287,7 +287,7 @@ namespace DraneTor.EvoAlg.WWO
             Array.Sort(indices);
             foreach (int i in indices)
             {
-                S ssol = new S() { Content = (R)sol.Content.Clone(), Fit = sol.Fit };
+                S ssol = new S() { Content = sol.Content.Clone(), Fit = sol.Fit };
                 double delta = MoveB(ssol, index, i);
                 if (CanFitIncrement)
                     ssol.Fit += delta;
@@ -353,10 +353,10 @@ namespace DraneTor.EvoAlg.WWO
             }
             UpdateWorst();
             iter++;
-            int tmpSize = (int)Math.Round((double)(size) -
+            int tmpSize = (int)Math.Round(size -
                 (nfes > 0 ?
-                (double)(size - SizeMin) * (double)nfe / (double)nfes :
-                (double)(size - SizeMin) * (double)iter / (double)iters));
+                (double)(size - SizeMin) * nfe / nfes :
+                (double)(size - SizeMin) * iter / iters));
             if (tmpSize < SizeMin) tmpSize = SizeMin;
             if (pop.Length > tmpSize)
                 ReduceSize();
@@ -404,7 +404,7 @@ namespace DraneTor.EvoAlg.WWO
                 if (cont[i] < alg.Problem.Lowers[i] || cont[i] > alg.Problem.Uppers[i])
                     cont[i] = alg.Problem.Lowers[i] + alg.Rand.NextDouble() * alg.Problem.Ranges[i];
             }
-            S newSol = new S() { Content = (Vector)cont };
+            S newSol = new S() { Content = cont };
             alg.Evaluate(newSol);
             return newSol;
         };
@@ -439,9 +439,9 @@ namespace DraneTor.EvoAlg.WWO
         {
             base.Calculate();
             if (nfes > 0)
-                beta = BetaMax - (BetaMax - BetaMin) * (double)nfe / (double)nfes;
+                beta = BetaMax - (BetaMax - BetaMin) * (double)nfe / nfes;
             else if (iters > 0)
-                beta = BetaMax - (BetaMax - BetaMin) * (double)iter / (double)iters;
+                beta = BetaMax - (BetaMax - BetaMin) * (double)iter / iters;
             sranges = beta * Problem.Ranges;
         }
         public override double MoveP(S sol, int index, int d)
@@ -467,7 +467,7 @@ namespace DraneTor.EvoAlg.WWO
         protected double beta;
         public Num_VarWWOAlg() : base()
         {
-            gRand = new GaussRandom((int)(DateTime.Now.Ticks));
+            gRand = new GaussRandom((int)DateTime.Now.Ticks);
         }
         public Num_VarWWOAlg(NumOptProblem<S> problem, int seed = 0) : base(problem, seed)
         {
@@ -497,9 +497,9 @@ namespace DraneTor.EvoAlg.WWO
         {
             base.Calculate();
             if (nfes > 0) 
-                beta = BetaMax - (BetaMax - BetaMin) * (double)nfe / (double)nfes;
+                beta = BetaMax - (BetaMax - BetaMin) * (double)nfe / nfes;
             else if (iters > 0)
-                beta = BetaMax - (BetaMax - BetaMin) * (double)iter / (double)iters;
+                beta = BetaMax - (BetaMax - BetaMin) * (double)iter / iters;
             sranges = beta * Problem.Ranges;
         }
         public override double MoveP(S sol, int index, int d)
@@ -525,7 +525,7 @@ namespace DraneTor.EvoAlg.WWO
         public double BetaMin { get; set; }
         public Num_SimWWOAlg() : base()
         {
-            gRand = new GaussRandom((int)(DateTime.Now.Ticks));
+            gRand = new GaussRandom((int)DateTime.Now.Ticks);
         }
         public Num_SimWWOAlg(NumOptProblem<S> problem, int seed = 0) : base(problem, seed)
         {
@@ -554,9 +554,9 @@ namespace DraneTor.EvoAlg.WWO
         {
             base.Calculate();
             if (nfes > 0)
-                beta = BetaMax - (BetaMax - BetaMin) * (double)nfe / (double)nfes;
+                beta = BetaMax - (BetaMax - BetaMin) * (double)nfe / nfes;
             else if (iters > 0)
-                beta = BetaMax - (BetaMax - BetaMin) * (double)iter / (double)iters;
+                beta = BetaMax - (BetaMax - BetaMin) * (double)iter / iters;
             sranges = beta * Problem.Ranges;
         }
         public override double MoveP(S sol, int index, int d)

@@ -156,7 +156,7 @@ namespace DraneTor.EvoAlg.ZOProg
                 newContent[d] = Rand.Next() % 2 == 0 ? sol.Content[d] : best.Content[d];
             S newSol = new S();
             // Builds content from a plain array, so the result shares no storage with sol or best.
-            newSol.Content = (BoolVector)newContent;
+            newSol.Content = newContent;
 
             int newDim = CalOneDim(newSol);
             if (newDim > 20)
