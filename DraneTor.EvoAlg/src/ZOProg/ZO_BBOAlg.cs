@@ -3,7 +3,7 @@ namespace DraneTor.EvoAlg.ZOProg {
   using BBO;
 
   /// <summary>
-  /// Zero-one optimization problem solving using Brain Orchestra Optimization.
+  /// Zero-one optimization problem solving using Biogeography-Based Optimization.
   /// </summary>
   /// <typeparam name="P"></typeparam>
   /// <typeparam name="S"></typeparam>

@@ -3,7 +3,7 @@ namespace DraneTor.EvoAlg.ZOProg {
   using BBO;
 
   /// <summary>
-  /// Zero-one optimization problem solving using Enhanced Brain Orchestra Optimization.
+  /// Zero-one optimization problem solving using Ecogeography-Based Optimization.
   /// </summary>
   /// <typeparam name="P"></typeparam>
   /// <typeparam name="S"></typeparam>

@@ -3,7 +3,7 @@ namespace DraneTor.EvoAlg.ZOProg {
   using WWO;
 
   /// <summary>
-  /// Zero-one optimization problem solving using Neighborhodd Water Wave Optimization.
+  /// Zero-one optimization problem solving using Neighborhood Water Wave Optimization.
   /// </summary>
   /// <typeparam name="P"></typeparam>
   /// <typeparam name="S"></typeparam>
