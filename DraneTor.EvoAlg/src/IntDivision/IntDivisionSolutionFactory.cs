@@ -50,18 +50,18 @@ namespace DraneTor.EvoAlg.IntDivision
                 {
                     int avg = (int)Math.Round((double)sum / K);
                     double a = Rand.NextDouble();
-                    double Increament = 0.5;
+                    double threshold = 0.5;
                     double dec = 0.25;
 
                     int k = 0;
                     for (; k < K; k++)
                     {
-                        if (a < Increament)
+                        if (a < threshold)
                         {
                             x[K - 1] = rand.Next(k * avg, (k + 1) * avg);
                             break;
                         }
-                        Increament += dec;
+                        threshold += dec;
                         dec /= 2;
                     }
                     // The last slot is capped at sum, so the remainder is never negative.

@@ -70,11 +70,11 @@ namespace DraneTor.EvoAlg.WWO {
       s.Content = sol.Content.Clone();
       s.Fit = sol.Fit;
       // Moves 1 to round(wavelength) positions; Next excludes its upper bound.
-      int Length = Rand.Next(1, (int)Math.Round(wavelengths[index]) + 1);
-      int[] Indicies = RandomSelectKIndicies(Problem.Dimension, Length);
-      Array.Sort(Indicies);
+      int length = Rand.Next(1, (int)Math.Round(wavelengths[index]) + 1);
+      int[] indices = RandomSelectKIndicies(Problem.Dimension, length);
+      Array.Sort(indices);
       double incFit = 0.0;
-      foreach (var i in Indicies) {
+      foreach (var i in indices) {
         incFit += MoveP(s, index, i);
       }
       if (NoNewEva(sol, index)) {
@@ -90,10 +90,10 @@ namespace DraneTor.EvoAlg.WWO {
       if (times >= Problem.Dimension / 2) times = Problem.Dimension / 2;
       S fsol = sol;
       S s;
-      int[] Indicies = RandomSelectKIndicies(Problem.Dimension, times);
-      Array.Sort(Indicies);
+      int[] indices = RandomSelectKIndicies(Problem.Dimension, times);
+      Array.Sort(indices);
       double incFit;
-      foreach (var i in Indicies) {
+      foreach (var i in indices) {
         s = new S();
         s.Content = sol.Content.Clone();
         s.Fit = sol.Fit;
